@@ -1,0 +1,9 @@
+namespace Pelvolio.SqlServer.MetadataManager.bin.Debug
+{
+    /// <summary>
+    /// Declares no members and holds no state.
+    /// </summary>
+    class Sample
+    {
+    }
+}
