@@ -13,6 +13,7 @@ using Microsoft.SqlServer.Management.Smo;
 
 using System.Xml.Linq;
 using System.Linq;
+using Pelvolio.SqlServer.MetadataManager;
 
 namespace Pelvolio.SqlServerManagementExtended
 {
@@ -742,7 +743,7 @@ namespace Pelvolio.SqlServerManagementExtended
 		    if (this._currentTable != null)
 		      dest = ParseTableName(value, ((NamedSmoObject) this._currentTable).Name);
 		    if (this._currentColumn != null)
-		      dest = ParseColumnName(value, ((NamedSmoObject) this._currentColumn).Name);
+		      dest = ParseColumnName(dest, ((NamedSmoObject) this._currentColumn).Name);
 
 		    return dest;
 	    }
@@ -1184,8 +1185,8 @@ namespace Pelvolio.SqlServerManagementExtended
                     ProgressBar.PerformStep();
                 }
 
-                //If the bd combo has more than 0 items then select second item.
-                if (DbList.Items.Count > 0)
+                //If the bd combo has more than 1 item then select second item.
+                if (DbList.Items.Count > 1)
 			    {
 				    // Changing the selection raises DbList.TextChanged, which loads that
 				    // database's tables into the tree.

@@ -802,7 +802,7 @@ namespace Pelvolio.SqlServer.MetadataManager
 
             if (this._currentColumn != null)
             {
-                result = this.ParseColumnName(value, this._currentColumn.Name);
+                result = this.ParseColumnName(result, this._currentColumn.Name);
             }
 
             return result;
@@ -1128,7 +1128,7 @@ namespace Pelvolio.SqlServer.MetadataManager
             // When isName is true, value is the new name. The property is dropped and added again
             // under that name with its old value, so the new name must not already exist on the
             // object. Otherwise value replaces the property's value after placeholder
-            // substitution. For database and table a missing name changes nothing.
+            // substitution. A missing name changes nothing.
             ExtendedPropertyCollection eCollection = null;
             try
             {
@@ -1195,7 +1195,10 @@ namespace Pelvolio.SqlServer.MetadataManager
                         }
                         else
                         {
-                            eCollection[name].Value = this.ParseValue(value);
+                            if (eCollection[name] != null)
+                            {
+                                eCollection[name].Value = this.ParseValue(value);
+                            }
                         }
 
                         column.Alter();
@@ -1212,10 +1215,20 @@ namespace Pelvolio.SqlServer.MetadataManager
         }
 
         /// <summary>
-        /// Update a ExtendedProperty at a given scope (database ó selected)
+        /// Update a ExtendedProperty at a given scope (database, selected tables, or the columns of the current table)
         /// </summary>
         private void UpdatePropertyAtScope(string objectType, string name, string value, Scope scope, bool isName)
         {
+            if (scope == Scope.TableScope)
+            {
+                foreach (Column c in this._currentTable.Columns)
+                {
+                    this.UpdateProperty(c, NODETYPE_COLUMN, name, value, isName);
+                }
+
+                ShowinfoMessage("Edit operation finished sucessfully.");
+            }
+
             if (scope == Scope.DatabaseScope)
             {
                 foreach (Table t in _currentDatabase.Tables)
@@ -2105,9 +2118,9 @@ namespace Pelvolio.SqlServer.MetadataManager
         public bool GetIsSerializableOption(Table table)
         {
             //Table
-            if (table.ExtendedProperties[ORM_IS_SERIALIZABLE] != null)
+            if (table.ExtendedProperties[ORM_ENTITY_IS_SERIALIZED] != null)
             {
-                if (Convert.ToBoolean(table.ExtendedProperties[ORM_IS_SERIALIZABLE].Value))
+                if (Convert.ToBoolean(table.ExtendedProperties[ORM_ENTITY_IS_SERIALIZED].Value))
                 {
                     return true;
                 }
@@ -3194,45 +3207,70 @@ namespace Pelvolio.SqlServer.MetadataManager
                 Directory.CreateDirectory(savePath);
             }
 
-            // Tables come from the direct children of the root tree node, so only tables listed in
-            // the tree take part. System tables hidden by the setting are left out.
-            if (this.GetOnlySelectedTablesOption())
-            {
-                List<TreeNode> tableNodes = DbTree.Nodes[0].Nodes.OfType<TreeNode>().Where(c => c.Checked).ToList();
-                List<Table> selectedTables = new List<Table>();
-
-                foreach (TreeNode t in tableNodes)
-                {
-                    Hashtable elementTag = (Hashtable)t.Tag;
-                    string schema = elementTag["Schema"].ToString();
-                    string name = elementTag["Name"].ToString();
-                    selectedTables.Add(_currentDatabase.Tables[name, schema]);
-
-                }
-
-                this.GenerateMultipleFiles(savePath, selectedTables);
-                this.ShowinfoMessage("Generation code was successful.");
-            }
-            else //all tables
-            {
-                List<TreeNode> tableNodes = DbTree.Nodes[0].Nodes.OfType<TreeNode>().ToList();
-                List<Table> selectedTables = new List<Table>();
-
-                foreach (TreeNode t in tableNodes)
-                {
-                    Hashtable elementTag = (Hashtable)t.Tag;
-                    string schema = elementTag["Schema"].ToString();
-                    string name = elementTag["Name"].ToString();
-                    selectedTables.Add(_currentDatabase.Tables[name, schema]);
-                }
-
-                this.GenerateMultipleFiles(savePath, selectedTables);
-                this.ShowinfoMessage("Generation code was successful.");
-            }
+            this.GenerateMultipleFiles(savePath, this.GetSelectedTables());
+            this.ShowinfoMessage("Generation code was successful.");
         }
 
+        /// <summary>
+        /// The tables to generate, all tree tables or only the checked ones.
+        /// </summary>
+        public List<Table> GetSelectedTables()
+        {
+            // Tables come from the direct children of the root tree node, so only tables listed in
+            // the tree take part. System tables hidden by the setting are left out.
+            List<TreeNode> tableNodes = DbTree.Nodes[0].Nodes.OfType<TreeNode>().ToList();
+            if (this.GetOnlySelectedTablesOption())
+            {
+                tableNodes = tableNodes.Where(c => c.Checked).ToList();
+            }
+
+            List<Table> selectedTables = new List<Table>();
+
+            foreach (TreeNode t in tableNodes)
+            {
+                Hashtable elementTag = (Hashtable)t.Tag;
+                string schema = elementTag["Schema"].ToString();
+                string name = elementTag["Name"].ToString();
+                selectedTables.Add(_currentDatabase.Tables[name, schema]);
+            }
+
+            return selectedTables;
+        }
+
+        /// <summary>
+        /// Writes the DataContext and the entity classes of the same tables into one file,
+        /// &lt;savePath&gt;\&lt;ContextName&gt;.cs. Each class's code starts with its using lines; the
+        /// file has them once, at the top.
+        /// </summary>
         public void GenerateUniqueFile(string savePath)
         {
+            Directory.CreateDirectory(savePath);
+            List<Table> tables = this.GetSelectedTables();
+            List<string> classes = new List<string>();
+            classes.Add(this.GetDatacontextClassCode(tables));
+            foreach (Table t in tables)
+            {
+                classes.Add(this.GetEntityClassCode(t, tables));
+            }
+
+            List<string> imports = new List<string>();
+            StringBuilder body = new StringBuilder();
+            foreach (string code in classes)
+            {
+                int namespaceStart = code.IndexOf("namespace ");
+                imports.AddRange(code.Substring(0, namespaceStart).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(i => i.Trim()));
+                body.AppendLine(code.Substring(namespaceStart));
+            }
+
+            string contextPath = savePath + "\\" + this.GetContextName() + ".cs";
+            using (StreamWriter sw = new StreamWriter(contextPath))
+            {
+                sw.WriteLine(String.Join(Environment.NewLine, imports.Distinct().ToArray()));
+                sw.WriteLine();
+                sw.Write(body.ToString());
+            }
+
+            this.ShowinfoMessage("Generation code was successful.");
         }
 
         #endregion
@@ -3793,13 +3831,22 @@ namespace Pelvolio.SqlServer.MetadataManager
 
         private void gwTableScopeModify_Click(object sender, EventArgs e)
         {
-            //Do nothing at all
+            this.ModifyPropertyAtScope(Scope.TableScope);
         }
 
         #endregion
         
         #region SelectedScopeModify
         private void gwSelectedScopeModify_Click(object sender, EventArgs e)
+        {
+            this.ModifyPropertyAtScope(Scope.SelectedScope);
+        }
+
+        /// <summary>
+        /// Renames the property of the selected row and/or changes its value, through
+        /// EditPropertyForm, on every object of the scope.
+        /// </summary>
+        private void ModifyPropertyAtScope(Scope scope)
         {
             if(DbProperties.SelectedRows.Count > 0)
             {
@@ -3825,14 +3872,13 @@ namespace Pelvolio.SqlServer.MetadataManager
                             return;
                         }
                         //Update property names
-                        this.UpdatePropertyAtScope(NODETYPE_TABLE, f.OldName, f.NewName, Scope.SelectedScope, true);
+                        this.UpdatePropertyAtScope(NODETYPE_TABLE, f.OldName, f.NewName, scope, true);
                     }   
 
                     if(f.fCheckValues.Checked)
                     {
-                        //We have a valid scenario: only value is changed.
-                        // Update property values
-                        this.UpdatePropertyAtScope(NODETYPE_TABLE, f.OldValue, f.NewValue, Scope.SelectedScope, false);
+                        // Update property values, under the new name when it was changed above
+                        this.UpdatePropertyAtScope(NODETYPE_TABLE, f.fCheckNames.Checked ? f.NewName : f.OldName, f.NewValue, scope, false);
                     }
                 }
             }
@@ -3844,39 +3890,7 @@ namespace Pelvolio.SqlServer.MetadataManager
 
         private void gwDatabaseScopeModify_Click(object sender, EventArgs e)
         {
-            if (DbProperties.SelectedRows.Count > 0)
-            {
-                EditPropertyForm f = new EditPropertyForm();
-                f.fOldName.Text = DbProperties.SelectedRows[0].Cells[0].Value.ToString();
-                f.fNewName.Text = DbProperties.SelectedRows[0].Cells[0].Value.ToString();
-                f.fOldValue.Text = DbProperties.SelectedRows[0].Cells[1].Value.ToString();
-
-                if (f.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                {
-                    if (f.fCheckNames.Checked)
-                    {
-                        if (string.IsNullOrEmpty(f.OldName) || string.IsNullOrEmpty(f.NewName))
-                        {
-                            ShowAlertMessage("Can't edit because OldName or NewName has invalid values.");
-                            return;
-                        }
-                        if (f.OldName == f.NewName)
-                        {
-                            ShowAlertMessage("Can't edit because OldName or NewName values are identical.");
-                            return;
-                        }
-                        //Update property names
-                        this.UpdatePropertyAtScope(NODETYPE_TABLE, f.OldName, f.NewName, Scope.DatabaseScope, true);
-                    }
-
-                    if (f.fCheckValues.Checked)
-                    {
-                        //We have a valid scenario: only value is changed.
-                        // Update property values
-                        this.UpdatePropertyAtScope(NODETYPE_TABLE, f.OldValue, f.NewValue, Scope.DatabaseScope, false);
-                    }
-                }
-            }
+            this.ModifyPropertyAtScope(Scope.DatabaseScope);
         }
 
         #endregion
@@ -4274,6 +4288,7 @@ namespace Pelvolio.SqlServer.MetadataManager
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     this.DbProperties.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = dlg.EditedText;
+                    this.DbProperties_CellEndEdit(sender, new DataGridViewCellEventArgs(e.ColumnIndex, e.RowIndex));
                 }
                 dlg.Dispose();
             }

@@ -1,0 +1,412 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Pelvolio.Tests
+{
+    /// <summary>
+    /// The MetadataManager's property-editing jobs, each through the real Mainform against a
+    /// catalog, with its change read back from the catalog file.
+    /// </summary>
+    public class ManagerJobTests
+    {
+        private static Harness Open(params object[] settings)
+        {
+            Harness h = StartTests.Open("Manager", Catalogs.Shop, settings);
+            h.Connect();
+            return h;
+        }
+
+        private static XElement Table(XElement catalog, string name)
+        {
+            return catalog.Descendants("Table").Single(t => (string)t.Attribute("Name") == name);
+        }
+
+        private static XElement Column(XElement catalog, string table, string name)
+        {
+            return Table(catalog, table).Elements("Column").Single(c => (string)c.Attribute("Name") == name);
+        }
+
+        private static Func<Form, string> CreateProperty(string name, string value)
+        {
+            return f => { Dialogs.Fill(f, "fName", name); Dialogs.Fill(f, "fDefaultValue", value); return "OK"; };
+        }
+
+        private static Func<Form, string> EditProperty(string newName, string newValue)
+        {
+            return f =>
+            {
+                Dialogs.Fill(f, "fCheckNames", newName != null);
+                Dialogs.Fill(f, "fNewName", newName ?? "");
+                Dialogs.Fill(f, "fCheckValues", newValue != null);
+                Dialogs.Fill(f, "fNewValue", newValue ?? "");
+                return "OK";
+            };
+        }
+
+        [Fact]
+        public void DisconnectClearsAndDisablesTheControls()
+        {
+            using (Harness h = Open())
+            {
+                h.Click("disconnectToolStripMenuItem");
+
+                Assert.Empty(h.Tree.Nodes);
+                Assert.Empty(h.Get<ComboBox>("DbList").Items);
+                Assert.False(h.Tree.Enabled);
+                Assert.False(h.Get<Button>("bAddProperty").Enabled);
+            }
+        }
+
+        [Fact]
+        public void ConnectWithNoServerPickedSaysSo()
+        {
+            using (Harness h = StartTests.Open("Manager"))
+            {
+                Assert.Equal(new[] { ": Server is not selected." }, h.Click("connectToolStripMenuItem"));
+            }
+        }
+
+        [Fact]
+        public void SystemDatabasesAndTablesAreListedOnlyWithTheirSettings()
+        {
+            using (Harness h = Open("IncludeSystemDatabases", true, "IncludeSystemTables", true))
+            {
+                Assert.Equal(new[] { "master", "Archive", "tempdb", "Shop" }, h.Get<ComboBox>("DbList").Items.Cast<string>());
+                // The second entry is loaded, whichever it is.
+                h.Get<ComboBox>("DbList").SelectedIndex = 3;
+                Assert.Contains("sys.Hidden", h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+            }
+        }
+
+        [Fact]
+        public void AnotherDatabaseReloadsTheTreeAndExpandingListsColumns()
+        {
+            using (Harness h = Open())
+            {
+                h.Get<ComboBox>("DbList").SelectedIndex = 0;
+                Assert.Equal(new[] { "dbo.Old" }, h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                h.Get<ComboBox>("DbList").SelectedIndex = 1;
+
+                h.Node("dbo.Customer").Expand();
+
+                TreeNode[] columns = h.Node("dbo.Customer").Nodes.Cast<TreeNode>().ToArray();
+                Assert.Equal(new[] { "Id", "Name", "Notes" }, columns.Select(c => c.Text));
+                Assert.Equal(new[] { 3, 0, 0 }, columns.Select(c => c.ImageIndex));
+                Assert.Equal(new[] { "int", "nvarchar", "nvarchar" }, columns.Select(c => c.ToolTipText));
+            }
+        }
+
+        [Fact]
+        public void SelectingShowsPropertiesAndCreatesAMissingDescription()
+        {
+            using (Harness h = Open())
+            {
+                h.Select();
+                Assert.Equal("Shop data", h.Description.Text);
+                Assert.Empty(h.Rows);
+
+                h.Select("dbo.Customer", "Name");
+                Assert.Equal("Full name", h.Description.Text);
+                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
+
+                // Keys: the selection moves, and the node it stops on is shown.
+                h.Tree.SelectedNode = h.Node("dbo.Order");
+                h.Call("DbView_KeyUp", h.Tree, new KeyEventArgs(Keys.Down));
+                Assert.Equal("", h.Description.Text);
+                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
+                Assert.Equal(new[] { "Owner=Sales", "MS_Description=" }, Harness.Properties(Table(h.Catalog, "Order")));
+            }
+        }
+
+        [Fact]
+        public void SaveChangesAndLeavingTheBoxWriteTheDescription()
+        {
+            using (Harness h = Open("SaveOnLostFocus", true))
+            {
+                h.Select("dbo.Customer");
+                h.Description.Text = "Clients";
+                h.Get<Button>("bSaveDescription").PerformClick();
+                Assert.Contains("MS_Description=Clients", Harness.Properties(Table(h.Catalog, "Customer")));
+
+                h.Select("dbo.Customer", "Notes");
+                h.Description.Text = "Remarks";
+                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
+                Assert.Contains("MS_Description=Remarks", Harness.Properties(Column(h.Catalog, "Customer", "Notes")));
+            }
+        }
+
+        [Fact]
+        public void LeavingTheBoxSavesNothingWithoutSaveOnLostFocus()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer");
+                h.Description.Text = "Clients";
+                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
+
+                Assert.Contains("MS_Description=Buyers", Harness.Properties(Table(h.Catalog, "Customer")));
+            }
+        }
+
+        [Fact]
+        public void AddPropertyAddsANumberedDefault()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer");
+                h.Get<Button>("bAddProperty").PerformClick();
+
+                Assert.Equal(new[] { "Owner=Sales", "NewProperty3=DefaultValue" }, h.Rows);
+                Assert.Contains("NewProperty3=DefaultValue", Harness.Properties(Table(h.Catalog, "Customer")));
+            }
+        }
+
+        [Fact]
+        public void GridRenamesChangesAndDropsProperties()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+
+                h.EditCell("Owner", 0, "Team");
+                Assert.Equal(new[] { "Team=Sales" }, h.Rows);
+
+                // A value edit replaces the placeholders of the current table and column.
+                h.EditCell("Team", 1, "$TableName$.$ColumnName$");
+                Assert.Equal(new[] { "Team=Customer.Name" }, h.Rows);
+
+                h.Grid.Rows.RemoveAt(0);
+                h.Call("DbProperties_UserDeletedRow", h.Grid, new DataGridViewRowEventArgs(new DataGridViewRow { Cells = { new DataGridViewTextBoxCell { Value = "Team" } } }));
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Column(h.Catalog, "Customer", "Name")));
+            }
+        }
+
+        [Fact]
+        public void DoubleClickOnAValueEditsItInTheTextDialog()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer");
+
+                Dialogs.Answer(() => h.Call("DbProperties_CellMouseDoubleClick", h.Grid, new DataGridViewCellMouseEventArgs(1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0))),
+                    f => { Dialogs.Fill(f, "fText", "Marketing\r\nand sales"); return "OK"; });
+
+                Assert.Contains("Owner=Marketing\r\nand sales", h.Rows);
+                h.Click("disconnectToolStripMenuItem");
+                Assert.Contains("Owner=Marketing\r\nand sales", Harness.Properties(Table(h.Catalog, "Customer")));
+            }
+        }
+
+        [Fact]
+        public void AddPropertyAtDatabaseScopeReachesEveryTableAndKeepsExistingValues()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Order");
+                h.Click("addGlobalTablePropertyToolStripMenuItem", CreateProperty("Owner", "$TableName$ team"));
+
+                XElement catalog = h.Catalog;
+                Assert.Contains("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
+                Assert.Contains("Owner=Line team", Harness.Properties(Table(catalog, "Line")));
+                Assert.Contains("Owner=Hidden team", Harness.Properties(Table(catalog, "Hidden")));
+            }
+        }
+
+        [Fact]
+        public void OverridePropertiesReplacesExistingValues()
+        {
+            using (Harness h = Open("OverrideProperties", true))
+            {
+                h.Select("dbo.Order");
+                h.Click("addGlobalTablePropertyToolStripMenuItem", CreateProperty("Owner", "$TableName$ team"));
+
+                Assert.Contains("Owner=Customer team", Harness.Properties(Table(h.Catalog, "Customer")));
+            }
+        }
+
+        [Fact]
+        public void AddPropertyToSelectedTablesReachesTheCheckedOnes()
+        {
+            using (Harness h = Open())
+            {
+                h.Node("dbo.Order").Checked = true;
+                h.Click("addPropertyToSelectedTablesToolStripMenuItem", CreateProperty("Audit", "yes"));
+
+                XElement catalog = h.Catalog;
+                Assert.Contains("Audit=yes", Harness.Properties(Table(catalog, "Order")));
+                Assert.DoesNotContain("Audit=yes", Harness.Properties(Table(catalog, "Line")));
+
+                // Checking the database checks every table.
+                h.Tree.Nodes[0].Checked = true;
+                Assert.All(h.Tree.Nodes[0].Nodes.Cast<TreeNode>(), n => Assert.True(n.Checked));
+            }
+        }
+
+        [Fact]
+        public void AddPropertyWithAnEmptyNameGivesTheAlert()
+        {
+            using (Harness h = Open())
+            {
+                Assert.Equal(new[] { "CreatePropertyForm", "Alert: Name or defaultValue fields are empty or are invalid." },
+                    h.Click("addGlobalTablePropertyToolStripMenuItem", CreateProperty("", "x")));
+            }
+        }
+
+        [Fact]
+        public void DeleteAtTableScopeDropsFromEveryColumnOfTheTable()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+                h.SelectRow("Owner");
+                h.ContextClick("gwTableScopeDelete");
+
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Column(h.Catalog, "Customer", "Name")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Table(h.Catalog, "Customer")));
+            }
+        }
+
+        [Fact]
+        public void DeleteAtDatabaseScopeDropsFromEveryTable()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer");
+                h.SelectRow("Owner");
+                h.ContextClick("gwDatabaseScopeDelete");
+
+                XElement catalog = h.Catalog;
+                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
+                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Table(catalog, "Order")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Column(catalog, "Customer", "Name")));
+            }
+        }
+
+        [Fact]
+        public void EditAtDatabaseScopeRenamesAndChangesTheValueInOneConfirmation()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer");
+                h.SelectRow("Owner");
+                h.ContextClick("gwDatabaseScopeModify", EditProperty("Team", "Support"));
+
+                XElement catalog = h.Catalog;
+                Assert.Contains("Team=Support", Harness.Properties(Table(catalog, "Customer")));
+                Assert.Contains("Team=Support", Harness.Properties(Table(catalog, "Order")));
+                Assert.DoesNotContain(Harness.Properties(Table(catalog, "Order")), p => p.StartsWith("Owner="));
+            }
+        }
+
+        [Fact]
+        public void EditAtSelectedTablesScopeChangesOnlyTheCheckedTables()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer");
+                h.Node("dbo.Order").Checked = true;
+                h.SelectRow("Owner");
+                h.ContextClick("gwSelectedScopeModify", EditProperty(null, "Support"));
+
+                XElement catalog = h.Catalog;
+                Assert.Contains("Owner=Support", Harness.Properties(Table(catalog, "Order")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
+            }
+        }
+
+        [Theory]
+        [InlineData("", "Alert: Can't edit because OldName or NewName has invalid values.")]
+        [InlineData("Owner", "Alert: Can't edit because OldName or NewName values are identical.")]
+        public void EditRenameAlertsOnEmptyOrIdenticalNames(string newName, string alert)
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer");
+                h.SelectRow("Owner");
+
+                Assert.Equal(new[] { "EditPropertyForm", alert }, h.ContextClick("gwDatabaseScopeModify", EditProperty(newName, "Support")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Table(h.Catalog, "Order")));
+            }
+        }
+
+        [Fact]
+        public void EditAtTableScopeChangesEveryColumnOfTheTable()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+                h.SelectRow("Owner");
+                h.ContextClick("gwTableScopeModify", EditProperty("Team", "Support"));
+
+                XElement catalog = h.Catalog;
+                Assert.Contains("Team=Support", Harness.Properties(Column(catalog, "Customer", "Name")));
+                Assert.Empty(Harness.Properties(Column(catalog, "Customer", "Notes")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
+            }
+        }
+
+        [Fact]
+        public void OptionsApplyAtOnceAndCancelDiscards()
+        {
+            using (Harness h = Open())
+            {
+                try
+                {
+                    h.Click("preferencesToolStripMenuItem", f => { Settings.Manager["IncludeSystemTables"] = true; return "Cancel"; });
+                    Assert.False((bool)Settings.Manager["IncludeSystemTables"]);
+
+                    h.Click("preferencesToolStripMenuItem", f =>
+                    {
+                        Settings.Manager["DescriptionPropertyName"] = "Owner";
+                        Settings.Manager["IncludeSystemTables"] = true;
+                        return "OK";
+                    });
+                    h.Click("refreshToolStripMenuItem");
+                    Assert.Contains("sys.Hidden", h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                    h.Select("dbo.Customer");
+                    Assert.Equal("Sales", h.Description.Text);
+                    Assert.Equal(new[] { "MS_Description=Buyers" }, h.Rows);
+                }
+                finally
+                {
+                    Settings.SetManager();
+                    Settings.Manager.Save();
+                }
+            }
+        }
+
+        [Fact]
+        public void RefreshRereadsTheServer()
+        {
+            using (Harness h = Open())
+            {
+                XElement catalog = h.Catalog;
+                Table(catalog, "Order").AddAfterSelf(new XElement("Table", new XAttribute("Schema", "dbo"), new XAttribute("Name", "Coupon")));
+                catalog.Save(System.IO.Path.Combine(h.Folder, "catalog.xml"));
+
+                h.Click("refreshToolStripMenuItem");
+
+                Assert.Contains("dbo.Coupon", h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+            }
+        }
+
+        [Fact]
+        public void AboutOpensAndExitCloses()
+        {
+            using (Harness h = Open())
+            {
+                h.Click("aboutToolStripMenuItem");
+                Form about = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "About");
+                Assert.Contains("Pelvolio.SqlServer.MetadataManager", about.Text);
+                about.Close();
+
+                h.Click("exitToolStripMenuItem");
+                Assert.True(h.Form.IsDisposed);
+            }
+        }
+    }
+}
