@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Xml.Linq;
+
 namespace Pelvolio.Tests
 {
     /// <summary>
@@ -53,5 +56,53 @@ namespace Pelvolio.Tests
     </StoredProcedure>
   </Database>
 </Server>";
+    
+
+        /// <summary>
+        /// The catalog with extended properties added to the Shop database (table null) or to one
+        /// of its tables, as name, value pairs.
+        /// </summary>
+        public static string With(string catalog, string table, params string[] pairs)
+        {
+            XElement server = XElement.Parse(catalog);
+            XElement shop = server.Elements("Database").Single(d => (string)d.Attribute("Name") == "Shop");
+            XElement owner = table == null ? shop : shop.Elements("Table").Single(t => (string)t.Attribute("Name") == table);
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                owner.AddFirst(new XElement("ExtendedProperty", new XAttribute("Name", pairs[i]), new XAttribute("Value", pairs[i + 1])));
+            }
+
+            return server.ToString();
+        }
+
+        /// <summary>
+        /// Shop with the ORM properties that LinqToSql generation reads. Customer is sealed by its
+        /// table, Order is not serializable by its table and inserts through AddOrder, and Line's
+        /// entity is OrderLine.
+        /// </summary>
+        public static string Orm(string savePath, bool multiple = true, bool includeCrud = true, bool overrideCrud = false, bool onlySelected = false, string databaseSealed = "false")
+        {
+            string catalog = With(Shop, null,
+                "ORM_ConnectionStringName", "\"Data Source=shop\"",
+                "ORM_ContextImports", "using System;\nusing System.Data;\nusing System.Data.Linq;\nusing System.Data.Linq.Mapping;\nusing System.Reflection;\nusing Shop.Entities;",
+                "ORM_ContextName", "ShopDataContext",
+                "ORM_ContextNamespace", "Shop.Data",
+                "ORM_EntityImports", "using System;\nusing System.ComponentModel;\nusing System.Data.Linq;\nusing System.Data.Linq.Mapping;\nusing System.Runtime.Serialization;",
+                "ORM_EntityNamespace", "Shop.Entities",
+                "ORM_SavePath", savePath,
+                "ORM_GenerateMultipleClasses", multiple.ToString(),
+                "ORM_IncludeCRUDFunctions", includeCrud.ToString(),
+                "ORM_OverrideCRUDOperations", overrideCrud.ToString(),
+                "ORM_OnlySelectedTables", onlySelected.ToString(),
+                "ORM_IsSerializable", "true");
+            if (databaseSealed != null)
+            {
+                catalog = With(catalog, null, "ORM_IsSealed", databaseSealed);
+            }
+
+            catalog = With(catalog, "Customer", "ORM_EntityName", "Customer", "ORM_EntityPluralName", "Customers", "ORM_IsSealed", "true");
+            catalog = With(catalog, "Order", "ORM_EntityName", "Order", "ORM_EntityPluralName", "Orders", "ORM_Crud_InsertFunction", "AddOrder", "ORM_IsSerialized", "false");
+            return With(catalog, "Line", "ORM_EntityName", "OrderLine", "ORM_EntityPluralName", "Lines");
+        }
     }
 }

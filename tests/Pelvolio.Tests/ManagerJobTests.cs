@@ -339,7 +339,9 @@ namespace Pelvolio.Tests
             {
                 h.Select("dbo.Customer", "Name");
                 h.SelectRow("Owner");
-                h.ContextClick("gwTableScopeModify", EditProperty("Team", "Support"));
+                // Columns without the property are passed over without an error.
+                Assert.Equal(new[] { "EditPropertyForm", "Information message: Edit operation finished sucessfully.", "Information message: Edit operation finished sucessfully." },
+                    h.ContextClick("gwTableScopeModify", EditProperty("Team", "Support")));
 
                 XElement catalog = h.Catalog;
                 Assert.Contains("Team=Support", Harness.Properties(Column(catalog, "Customer", "Name")));
