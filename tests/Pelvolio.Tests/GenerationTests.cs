@@ -26,6 +26,17 @@ namespace Pelvolio.Tests
             return File.ReadAllText(Path.Combine(h.Folder, "gen", file));
         }
 
+        /// <summary>
+        /// The save folder, holding a file from an earlier generation.
+        /// </summary>
+        private static string Stale(Harness h)
+        {
+            string folder = Path.Combine(h.Folder, "gen");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Stale.cs"), "");
+            return folder;
+        }
+
         [Theory]
         [InlineData(false, "Sales.Entities")]
         [InlineData(true, "$DatabaseName$.Entities")]
@@ -50,12 +61,9 @@ namespace Pelvolio.Tests
         [Fact]
         public void GenerateWritesTheContextAndAnEntityPerTableAfterEmptyingTheFolder()
         {
-            string folder = null;
             using (Harness h = Open(Catalogs.Orm("gen")))
             {
-                folder = Path.Combine(h.Folder, "gen");
-                Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, "Stale.cs"), "");
+                string folder = Stale(h);
 
                 Assert.Equal(new[] { "Dialog confirmation: All files will be deleted. Are you agree?", "Information message: Generation code was successful." },
                     h.Click("generateLinqToSqlClassesToolStripMenuItem"));
@@ -74,9 +82,7 @@ namespace Pelvolio.Tests
         {
             using (Harness h = Open(Catalogs.Orm("gen", onlySelected: true)))
             {
-                string folder = Path.Combine(h.Folder, "gen");
-                Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, "Stale.cs"), "");
+                string folder = Stale(h);
                 h.Node("dbo.Order").Checked = true;
 
                 h.Click("generateLinqToSqlClassesToolStripMenuItem", f => "Cancel");

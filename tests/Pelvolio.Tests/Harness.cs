@@ -168,6 +168,16 @@ namespace Pelvolio.Tests
             });
         }
 
+        public static XElement Table(XElement catalog, string name)
+        {
+            return catalog.Descendants("Table").Single(t => (string)t.Attribute("Name") == name);
+        }
+
+        public static XElement Column(XElement catalog, string table, string name)
+        {
+            return Table(catalog, table).Elements("Column").Single(c => (string)c.Attribute("Name") == name);
+        }
+
         /// <summary>
         /// The extended properties of a catalog element as name=value.
         /// </summary>
@@ -217,20 +227,20 @@ namespace Pelvolio.Tests
         }
 
         /// <summary>
-        /// Sets the older program's flags to false, then the given name, value pairs.
+        /// Sets the older program's flags to false, then the given name, value pairs, in the
+        /// configuration that the process read from its config file. Mono builds AppSettings anew
+        /// from that cached configuration on every read, and RefreshSection does not reload it.
         /// </summary>
         public static void SetExtended(params object[] pairs)
         {
-            Configuration config = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
+            ConfigurationManager.AppSettings.Get(0);
+            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Configuration config = (Configuration)system.GetType().GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
             foreach (string key in new[] { "SaveOnLostFocus", "GlobalPropertiesOverride", "IncludeSystemDatabases" })
             {
                 int i = Array.IndexOf(pairs, key);
                 config.AppSettings.Settings[key].Value = i < 0 ? "false" : pairs[i + 1].ToString().ToLower();
             }
-
-            config.Save();
-            ConfigurationManager.RefreshSection("appSettings");
         }
     }
 
@@ -280,6 +290,14 @@ namespace Pelvolio.Tests
             }
 
             return seen;
+        }
+
+        /// <summary>
+        /// Answers the name and default value dialog of either program.
+        /// </summary>
+        public static Func<Form, string> NameAndValue(string name, string value, string result = "OK")
+        {
+            return f => { Fill(f, "fName", name); Fill(f, "fDefaultValue", value); return result; };
         }
 
         /// <summary>

@@ -19,21 +19,6 @@ namespace Pelvolio.Tests
             return h;
         }
 
-        private static XElement Table(XElement catalog, string name)
-        {
-            return catalog.Descendants("Table").Single(t => (string)t.Attribute("Name") == name);
-        }
-
-        private static XElement Column(XElement catalog, string table, string name)
-        {
-            return Table(catalog, table).Elements("Column").Single(c => (string)c.Attribute("Name") == name);
-        }
-
-        private static Func<Form, string> CreateProperty(string name, string value)
-        {
-            return f => { Dialogs.Fill(f, "fName", name); Dialogs.Fill(f, "fDefaultValue", value); return "OK"; };
-        }
-
         private static Func<Form, string> EditProperty(string newName, string newValue)
         {
             return f =>
@@ -117,7 +102,7 @@ namespace Pelvolio.Tests
                 h.Call("DbView_KeyUp", h.Tree, new KeyEventArgs(Keys.Down));
                 Assert.Equal("", h.Description.Text);
                 Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
-                Assert.Equal(new[] { "Owner=Sales", "MS_Description=" }, Harness.Properties(Table(h.Catalog, "Order")));
+                Assert.Equal(new[] { "Owner=Sales", "MS_Description=" }, Harness.Properties(Harness.Table(h.Catalog, "Order")));
             }
         }
 
@@ -129,12 +114,12 @@ namespace Pelvolio.Tests
                 h.Select("dbo.Customer");
                 h.Description.Text = "Clients";
                 h.Get<Button>("bSaveDescription").PerformClick();
-                Assert.Contains("MS_Description=Clients", Harness.Properties(Table(h.Catalog, "Customer")));
+                Assert.Contains("MS_Description=Clients", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
 
                 h.Select("dbo.Customer", "Notes");
                 h.Description.Text = "Remarks";
                 h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
-                Assert.Contains("MS_Description=Remarks", Harness.Properties(Column(h.Catalog, "Customer", "Notes")));
+                Assert.Contains("MS_Description=Remarks", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Notes")));
             }
         }
 
@@ -147,7 +132,7 @@ namespace Pelvolio.Tests
                 h.Description.Text = "Clients";
                 h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
 
-                Assert.Contains("MS_Description=Buyers", Harness.Properties(Table(h.Catalog, "Customer")));
+                Assert.Contains("MS_Description=Buyers", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
             }
         }
 
@@ -160,7 +145,7 @@ namespace Pelvolio.Tests
                 h.Get<Button>("bAddProperty").PerformClick();
 
                 Assert.Equal(new[] { "Owner=Sales", "NewProperty3=DefaultValue" }, h.Rows);
-                Assert.Contains("NewProperty3=DefaultValue", Harness.Properties(Table(h.Catalog, "Customer")));
+                Assert.Contains("NewProperty3=DefaultValue", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
             }
         }
 
@@ -180,7 +165,7 @@ namespace Pelvolio.Tests
 
                 h.Grid.Rows.RemoveAt(0);
                 h.Call("DbProperties_UserDeletedRow", h.Grid, new DataGridViewRowEventArgs(new DataGridViewRow { Cells = { new DataGridViewTextBoxCell { Value = "Team" } } }));
-                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Column(h.Catalog, "Customer", "Name")));
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
             }
         }
 
@@ -196,7 +181,7 @@ namespace Pelvolio.Tests
 
                 Assert.Contains("Owner=Marketing\r\nand sales", h.Rows);
                 h.Click("disconnectToolStripMenuItem");
-                Assert.Contains("Owner=Marketing\r\nand sales", Harness.Properties(Table(h.Catalog, "Customer")));
+                Assert.Contains("Owner=Marketing\r\nand sales", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
             }
         }
 
@@ -206,12 +191,12 @@ namespace Pelvolio.Tests
             using (Harness h = Open())
             {
                 h.Select("dbo.Order");
-                h.Click("addGlobalTablePropertyToolStripMenuItem", CreateProperty("Owner", "$TableName$ team"));
+                h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("Owner", "$TableName$ team"));
 
                 XElement catalog = h.Catalog;
-                Assert.Contains("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
-                Assert.Contains("Owner=Line team", Harness.Properties(Table(catalog, "Line")));
-                Assert.Contains("Owner=Hidden team", Harness.Properties(Table(catalog, "Hidden")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(catalog, "Customer")));
+                Assert.Contains("Owner=Line team", Harness.Properties(Harness.Table(catalog, "Line")));
+                Assert.Contains("Owner=Hidden team", Harness.Properties(Harness.Table(catalog, "Hidden")));
             }
         }
 
@@ -221,9 +206,9 @@ namespace Pelvolio.Tests
             using (Harness h = Open("OverrideProperties", true))
             {
                 h.Select("dbo.Order");
-                h.Click("addGlobalTablePropertyToolStripMenuItem", CreateProperty("Owner", "$TableName$ team"));
+                h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("Owner", "$TableName$ team"));
 
-                Assert.Contains("Owner=Customer team", Harness.Properties(Table(h.Catalog, "Customer")));
+                Assert.Contains("Owner=Customer team", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
             }
         }
 
@@ -233,11 +218,11 @@ namespace Pelvolio.Tests
             using (Harness h = Open())
             {
                 h.Node("dbo.Order").Checked = true;
-                h.Click("addPropertyToSelectedTablesToolStripMenuItem", CreateProperty("Audit", "yes"));
+                h.Click("addPropertyToSelectedTablesToolStripMenuItem", Dialogs.NameAndValue("Audit", "yes"));
 
                 XElement catalog = h.Catalog;
-                Assert.Contains("Audit=yes", Harness.Properties(Table(catalog, "Order")));
-                Assert.DoesNotContain("Audit=yes", Harness.Properties(Table(catalog, "Line")));
+                Assert.Contains("Audit=yes", Harness.Properties(Harness.Table(catalog, "Order")));
+                Assert.DoesNotContain("Audit=yes", Harness.Properties(Harness.Table(catalog, "Line")));
 
                 // Checking the database checks every table.
                 h.Tree.Nodes[0].Checked = true;
@@ -251,7 +236,7 @@ namespace Pelvolio.Tests
             using (Harness h = Open())
             {
                 Assert.Equal(new[] { "CreatePropertyForm", "Alert: Name or defaultValue fields are empty or are invalid." },
-                    h.Click("addGlobalTablePropertyToolStripMenuItem", CreateProperty("", "x")));
+                    h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("", "x")));
             }
         }
 
@@ -264,8 +249,8 @@ namespace Pelvolio.Tests
                 h.SelectRow("Owner");
                 h.ContextClick("gwTableScopeDelete");
 
-                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Column(h.Catalog, "Customer", "Name")));
-                Assert.Contains("Owner=Sales", Harness.Properties(Table(h.Catalog, "Customer")));
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
             }
         }
 
@@ -279,9 +264,9 @@ namespace Pelvolio.Tests
                 h.ContextClick("gwDatabaseScopeDelete");
 
                 XElement catalog = h.Catalog;
-                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
-                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Table(catalog, "Order")));
-                Assert.Contains("Owner=Sales", Harness.Properties(Column(catalog, "Customer", "Name")));
+                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Harness.Table(catalog, "Customer")));
+                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Harness.Table(catalog, "Order")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Harness.Column(catalog, "Customer", "Name")));
             }
         }
 
@@ -295,9 +280,9 @@ namespace Pelvolio.Tests
                 h.ContextClick("gwDatabaseScopeModify", EditProperty("Team", "Support"));
 
                 XElement catalog = h.Catalog;
-                Assert.Contains("Team=Support", Harness.Properties(Table(catalog, "Customer")));
-                Assert.Contains("Team=Support", Harness.Properties(Table(catalog, "Order")));
-                Assert.DoesNotContain(Harness.Properties(Table(catalog, "Order")), p => p.StartsWith("Owner="));
+                Assert.Contains("Team=Support", Harness.Properties(Harness.Table(catalog, "Customer")));
+                Assert.Contains("Team=Support", Harness.Properties(Harness.Table(catalog, "Order")));
+                Assert.DoesNotContain(Harness.Properties(Harness.Table(catalog, "Order")), p => p.StartsWith("Owner="));
             }
         }
 
@@ -312,8 +297,8 @@ namespace Pelvolio.Tests
                 h.ContextClick("gwSelectedScopeModify", EditProperty(null, "Support"));
 
                 XElement catalog = h.Catalog;
-                Assert.Contains("Owner=Support", Harness.Properties(Table(catalog, "Order")));
-                Assert.Contains("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
+                Assert.Contains("Owner=Support", Harness.Properties(Harness.Table(catalog, "Order")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(catalog, "Customer")));
             }
         }
 
@@ -328,7 +313,7 @@ namespace Pelvolio.Tests
                 h.SelectRow("Owner");
 
                 Assert.Equal(new[] { "EditPropertyForm", alert }, h.ContextClick("gwDatabaseScopeModify", EditProperty(newName, "Support")));
-                Assert.Contains("Owner=Sales", Harness.Properties(Table(h.Catalog, "Order")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(h.Catalog, "Order")));
             }
         }
 
@@ -344,9 +329,9 @@ namespace Pelvolio.Tests
                     h.ContextClick("gwTableScopeModify", EditProperty("Team", "Support")));
 
                 XElement catalog = h.Catalog;
-                Assert.Contains("Team=Support", Harness.Properties(Column(catalog, "Customer", "Name")));
-                Assert.Empty(Harness.Properties(Column(catalog, "Customer", "Notes")));
-                Assert.Contains("Owner=Sales", Harness.Properties(Table(catalog, "Customer")));
+                Assert.Contains("Team=Support", Harness.Properties(Harness.Column(catalog, "Customer", "Name")));
+                Assert.Empty(Harness.Properties(Harness.Column(catalog, "Customer", "Notes")));
+                Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(catalog, "Customer")));
             }
         }
 
@@ -387,7 +372,7 @@ namespace Pelvolio.Tests
             using (Harness h = Open())
             {
                 XElement catalog = h.Catalog;
-                Table(catalog, "Order").AddAfterSelf(new XElement("Table", new XAttribute("Schema", "dbo"), new XAttribute("Name", "Coupon")));
+                Harness.Table(catalog, "Order").AddAfterSelf(new XElement("Table", new XAttribute("Schema", "dbo"), new XAttribute("Name", "Coupon")));
                 catalog.Save(System.IO.Path.Combine(h.Folder, "catalog.xml"));
 
                 h.Click("refreshToolStripMenuItem");

@@ -1,0 +1,235 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Pelvolio.Tests
+{
+    /// <summary>
+    /// The older program's jobs, each through its real Mainform against a catalog, with its change
+    /// read back from the catalog file.
+    /// </summary>
+    public class ExtendedJobTests
+    {
+        private static Harness Open(params object[] settings)
+        {
+            Harness h = StartTests.Open("Extended", Catalogs.Shop, settings);
+            h.Connect();
+            return h;
+        }
+
+        [Fact]
+        public void SystemDatabasesAreListedOnlyWithTheirSetting()
+        {
+            using (Harness h = Open("IncludeSystemDatabases", true))
+            {
+                Assert.Equal(new[] { "master", "Archive", "tempdb", "Shop" }, h.Get<ComboBox>("DbList").Items.Cast<string>());
+            }
+        }
+
+        [Fact]
+        public void AServerWithOneDatabaseListsItWithoutAnError()
+        {
+            string catalog = "<Server><Database Name='master' IsSystemObject='true' /><Database Name='Solo'><Table Name='One' /></Database></Server>";
+            using (Harness h = StartTests.Open("Extended", catalog))
+            {
+                Assert.Empty(h.Connect());
+
+                h.Get<ComboBox>("DbList").SelectedIndex = 0;
+                Assert.Equal("dbo.One", h.Node("dbo.One").Text);
+            }
+        }
+
+        [Fact]
+        public void DisconnectClearsAndDisablesTheControls()
+        {
+            using (Harness h = Open())
+            {
+                h.Click("disconnectToolStripMenuItem");
+
+                Assert.Empty(h.Tree.Nodes);
+                Assert.Empty(h.Get<ComboBox>("DbList").Items);
+                Assert.False(h.Get<DataGridView>("DbProperties").Enabled);
+            }
+        }
+
+        [Fact]
+        public void AnotherDatabaseReloadsTheTreeAndExpandingListsColumns()
+        {
+            using (Harness h = Open())
+            {
+                h.Get<ComboBox>("DbList").SelectedIndex = 0;
+                Assert.Equal(new[] { "dbo.Old" }, h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                h.Get<ComboBox>("DbList").SelectedIndex = 1;
+
+                h.Node("dbo.Customer").Expand();
+
+                Assert.Equal(new[] { "Id", "Name", "Notes" }, h.Node("dbo.Customer").Nodes.Cast<TreeNode>().Select(c => c.Text));
+                Assert.Equal(3, h.Node("dbo.Customer", "Id").ImageIndex);
+            }
+        }
+
+        [Fact]
+        public void SelectingShowsPropertiesAndCreatesAMissingDescription()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+                Assert.Equal("Full name", h.Description.Text);
+                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
+
+                h.Tree.SelectedNode = h.Node("dbo.Order");
+                h.Call("DbView_KeyDown", h.Tree, new KeyEventArgs(Keys.Down));
+                Assert.Equal("", h.Description.Text);
+                Assert.Equal(new[] { "Owner=Sales", "MS_Description=" }, Harness.Properties(Harness.Table(h.Catalog, "Order")));
+            }
+        }
+
+        [Fact]
+        public void SaveChangesAndLeavingTheBoxWriteTheDescription()
+        {
+            using (Harness h = Open("SaveOnLostFocus", true))
+            {
+                h.Select("dbo.Customer");
+                h.Description.Text = "Clients";
+                h.Get<Button>("bSaveDescription").PerformClick();
+                Assert.Contains("MS_Description=Clients", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
+
+                h.Select("dbo.Customer", "Notes");
+                h.Description.Text = "Remarks";
+                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
+                Assert.Contains("MS_Description=Remarks", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Notes")));
+            }
+        }
+
+        [Fact]
+        public void AddPropertyAddsANumberedDefault()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+                h.Get<Button>("bAddProperty").PerformClick();
+
+                Assert.Contains("NewProperty3=DefaultValue", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
+            }
+        }
+
+        [Fact]
+        public void GridRenamesChangesAndDropsProperties()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+
+                h.EditCell("Owner", 0, "Team");
+                h.EditCell("Team", 1, "$TableName$.$ColumnName$");
+                Assert.Equal(new[] { "Team=Customer.Name" }, h.Rows);
+
+                h.Grid.Rows.RemoveAt(0);
+                h.Call("DbProperties_UserDeletedRow", h.Grid, new DataGridViewRowEventArgs(new DataGridViewRow { Cells = { new DataGridViewTextBoxCell { Value = "Team" } } }));
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
+            }
+        }
+
+        [Theory]
+        [InlineData(false, "Owner=Sales")]
+        [InlineData(true, "Owner=Customer team")]
+        public void AddPropertyToAllTablesReplacesTheTableNameAndKeepsExistingUnlessOverridden(bool globalOverride, string customer)
+        {
+            using (Harness h = Open("GlobalPropertiesOverride", globalOverride))
+            {
+                h.Select("dbo.Order");
+                h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("Owner", "$TableName$ team"));
+
+                XElement catalog = h.Catalog;
+                Assert.Contains(customer, Harness.Properties(Harness.Table(catalog, "Customer")));
+                Assert.Contains("Owner=Line team", Harness.Properties(Harness.Table(catalog, "Line")));
+            }
+        }
+
+        [Fact]
+        public void AddPropertyToAllColumnsReplacesTheColumnName()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Id");
+                h.Click("addGlobalColumnPropertyToolStripMenuItem", Dialogs.NameAndValue("Caption", "$ColumnName$ caption"));
+
+                Assert.Contains("Caption=Notes caption", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Notes")));
+                Assert.Contains("Caption=Id caption", h.Rows);
+            }
+        }
+
+        [Fact]
+        public void AddPropertyToAllWithAnEmptyValueSaysSoAndCancelDoesNothing()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Order");
+                Assert.Equal(new[] { "GlobalProperty", ": Name or defaultValue fields are empty." },
+                    h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("Audit", "")));
+                Assert.Equal(new[] { "GlobalProperty" }, h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("Audit", "yes", "Cancel")));
+
+                Assert.DoesNotContain(h.Catalog.Descendants("ExtendedProperty"), p => (string)p.Attribute("Name") == "Audit");
+            }
+        }
+
+        [Fact]
+        public void DeletePropertyOnAllTablesAndAllColumnsFromTheEditMenu()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+                h.SelectRow("Owner");
+                Assert.Equal(new[] { ": Are you sure to delete this property in all colums of the selected table?" }, h.Click("deletePropertyOnALLTableColumnsToolStripMenuItem"));
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
+
+                h.Select("dbo.Customer");
+                h.SelectRow("Owner");
+                h.Click("deletePropertyOnALLTablesToolStripMenuItem", f => "Cancel");
+                Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(h.Catalog, "Order")));
+                h.Click("deletePropertyOnALLTablesToolStripMenuItem");
+                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Harness.Table(h.Catalog, "Order")));
+            }
+        }
+
+        [Fact]
+        public void DeleteAtTableAndDatabaseScopeFromTheGridMenu()
+        {
+            using (Harness h = Open())
+            {
+                h.Select("dbo.Customer", "Name");
+                h.SelectRow("Owner");
+                Assert.Equal(new[] { ": Are you sure to delete this property in all columns of the current table?" }, h.ContextClick("gwTableScopeDelete"));
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
+
+                h.Select("dbo.Customer");
+                h.SelectRow("Owner");
+                h.ContextClick("gwDatabaseScopeDelete");
+                Assert.DoesNotContain("Owner=Sales", Harness.Properties(Harness.Table(h.Catalog, "Order")));
+            }
+        }
+
+        [Fact]
+        public void RefreshAboutAndExit()
+        {
+            using (Harness h = Open())
+            {
+                XElement catalog = h.Catalog;
+                Harness.Table(catalog, "Order").AddAfterSelf(new XElement("Table", new XAttribute("Name", "Coupon")));
+                catalog.Save(System.IO.Path.Combine(h.Folder, "catalog.xml"));
+                h.Click("refreshToolStripMenuItem");
+                Assert.Contains("dbo.Coupon", h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                h.Click("aboutToolStripMenuItem");
+                Form about = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "About");
+                Assert.Contains("Pelvolio.SqlServerManagementExtended", about.Text);
+                about.Close();
+
+                h.Click("exitToolStripMenuItem");
+                Assert.True(h.Form.IsDisposed);
+            }
+        }
+    }
+}
