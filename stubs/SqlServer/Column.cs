@@ -99,7 +99,6 @@ namespace Microsoft.SqlServer.Management.Smo
         VarBinaryMax,
         VarChar,
         VarCharMax,
-        Variant,
         Xml
     }
 }

@@ -12,14 +12,14 @@ namespace Microsoft.SqlServer.Management.Smo
     {
         internal ExtendedPropertyCollection Collection;
 
+        private readonly SqlSmoObject parent;
+
         public ExtendedProperty(SqlSmoObject parent, string name, object propertyValue)
         {
-            this.Parent = parent;
+            this.parent = parent;
             this.Name = name;
             this.Value = propertyValue;
         }
-
-        public SqlSmoObject Parent { get; private set; }
 
         public string Name { get; private set; }
 
@@ -32,8 +32,8 @@ namespace Microsoft.SqlServer.Management.Smo
                 this.Collection.Remove(this);
             }
 
-            this.Parent.FindElement().Elements("ExtendedProperty").Where(e => (string)e.Attribute("Name") == this.Name).Remove();
-            this.Parent.Server.Save();
+            this.parent.FindElement().Elements("ExtendedProperty").Where(e => (string)e.Attribute("Name") == this.Name).Remove();
+            this.parent.Server.Save();
         }
 
         public override string ToString()

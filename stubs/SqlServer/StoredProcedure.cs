@@ -9,13 +9,10 @@ namespace Microsoft.SqlServer.Management.Smo
         internal StoredProcedure(XElement element)
         {
             this.Name = (string)element.Attribute("Name");
-            this.Schema = (string)element.Attribute("Schema") ?? "dbo";
             this.Parameters = new StoredProcedureParameterCollection(element.Elements("Parameter").Select(e => new Parameter((string)e.Attribute("Name"))));
         }
 
         public string Name { get; private set; }
-
-        public string Schema { get; private set; }
 
         public StoredProcedureParameterCollection Parameters { get; private set; }
     }
