@@ -14,9 +14,7 @@ namespace Pelvolio.Tests
     {
         private static Harness Open(params object[] settings)
         {
-            Harness h = StartTests.Open("Extended", Catalogs.Shop, settings);
-            h.Connect();
-            return h;
+            return StartTests.Connected("Extended", settings);
         }
 
         [Fact]
@@ -38,97 +36,6 @@ namespace Pelvolio.Tests
 
                 h.Get<ComboBox>("DbList").SelectedIndex = 0;
                 Assert.Equal("dbo.One", h.Node("dbo.One").Text);
-            }
-        }
-
-        [Fact]
-        public void DisconnectClearsAndDisablesTheControls()
-        {
-            using (Harness h = Open())
-            {
-                h.Click("disconnectToolStripMenuItem");
-
-                Assert.Empty(h.Tree.Nodes);
-                Assert.Empty(h.Get<ComboBox>("DbList").Items);
-                Assert.False(h.Get<DataGridView>("DbProperties").Enabled);
-            }
-        }
-
-        [Fact]
-        public void AnotherDatabaseReloadsTheTreeAndExpandingListsColumns()
-        {
-            using (Harness h = Open())
-            {
-                h.Get<ComboBox>("DbList").SelectedIndex = 0;
-                Assert.Equal(new[] { "dbo.Old" }, h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
-                h.Get<ComboBox>("DbList").SelectedIndex = 1;
-
-                h.Node("dbo.Customer").Expand();
-
-                Assert.Equal(new[] { "Id", "Name", "Notes" }, h.Node("dbo.Customer").Nodes.Cast<TreeNode>().Select(c => c.Text));
-                Assert.Equal(3, h.Node("dbo.Customer", "Id").ImageIndex);
-            }
-        }
-
-        [Fact]
-        public void SelectingShowsPropertiesAndCreatesAMissingDescription()
-        {
-            using (Harness h = Open())
-            {
-                h.Select("dbo.Customer", "Name");
-                Assert.Equal("Full name", h.Description.Text);
-                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
-
-                h.Tree.SelectedNode = h.Node("dbo.Order");
-                h.Call("DbView_KeyDown", h.Tree, new KeyEventArgs(Keys.Down));
-                Assert.Equal("", h.Description.Text);
-                Assert.Equal(new[] { "Owner=Sales", "MS_Description=" }, Harness.Properties(Harness.Table(h.Catalog, "Order")));
-            }
-        }
-
-        [Fact]
-        public void SaveChangesAndLeavingTheBoxWriteTheDescription()
-        {
-            using (Harness h = Open("SaveOnLostFocus", true))
-            {
-                h.Select("dbo.Customer");
-                h.Description.Text = "Clients";
-                h.Get<Button>("bSaveDescription").PerformClick();
-                Assert.Contains("MS_Description=Clients", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
-
-                h.Select("dbo.Customer", "Notes");
-                h.Description.Text = "Remarks";
-                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
-                Assert.Contains("MS_Description=Remarks", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Notes")));
-            }
-        }
-
-        [Fact]
-        public void AddPropertyAddsANumberedDefault()
-        {
-            using (Harness h = Open())
-            {
-                h.Select("dbo.Customer", "Name");
-                h.Get<Button>("bAddProperty").PerformClick();
-
-                Assert.Contains("NewProperty3=DefaultValue", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
-            }
-        }
-
-        [Fact]
-        public void GridRenamesChangesAndDropsProperties()
-        {
-            using (Harness h = Open())
-            {
-                h.Select("dbo.Customer", "Name");
-
-                h.EditCell("Owner", 0, "Team");
-                h.EditCell("Team", 1, "$TableName$.$ColumnName$");
-                Assert.Equal(new[] { "Team=Customer.Name" }, h.Rows);
-
-                h.Grid.Rows.RemoveAt(0);
-                h.Call("DbProperties_UserDeletedRow", h.Grid, new DataGridViewRowEventArgs(new DataGridViewRow { Cells = { new DataGridViewTextBoxCell { Value = "Team" } } }));
-                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
             }
         }
 

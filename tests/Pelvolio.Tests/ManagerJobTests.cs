@@ -14,9 +14,7 @@ namespace Pelvolio.Tests
     {
         private static Harness Open(params object[] settings)
         {
-            Harness h = StartTests.Open("Manager", Catalogs.Shop, settings);
-            h.Connect();
-            return h;
+            return StartTests.Connected("Manager", settings);
         }
 
         private static Func<Form, string> EditProperty(string newName, string newValue)
@@ -29,20 +27,6 @@ namespace Pelvolio.Tests
                 Dialogs.Fill(f, "fNewValue", newValue ?? "");
                 return "OK";
             };
-        }
-
-        [Fact]
-        public void DisconnectClearsAndDisablesTheControls()
-        {
-            using (Harness h = Open())
-            {
-                h.Click("disconnectToolStripMenuItem");
-
-                Assert.Empty(h.Tree.Nodes);
-                Assert.Empty(h.Get<ComboBox>("DbList").Items);
-                Assert.False(h.Tree.Enabled);
-                Assert.False(h.Get<Button>("bAddProperty").Enabled);
-            }
         }
 
         [Fact]
@@ -67,105 +51,14 @@ namespace Pelvolio.Tests
         }
 
         [Fact]
-        public void AnotherDatabaseReloadsTheTreeAndExpandingListsColumns()
-        {
-            using (Harness h = Open())
-            {
-                h.Get<ComboBox>("DbList").SelectedIndex = 0;
-                Assert.Equal(new[] { "dbo.Old" }, h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
-                h.Get<ComboBox>("DbList").SelectedIndex = 1;
-
-                h.Node("dbo.Customer").Expand();
-
-                TreeNode[] columns = h.Node("dbo.Customer").Nodes.Cast<TreeNode>().ToArray();
-                Assert.Equal(new[] { "Id", "Name", "Notes" }, columns.Select(c => c.Text));
-                Assert.Equal(new[] { 3, 0, 0 }, columns.Select(c => c.ImageIndex));
-                Assert.Equal(new[] { "int", "nvarchar", "nvarchar" }, columns.Select(c => c.ToolTipText));
-            }
-        }
-
-        [Fact]
-        public void SelectingShowsPropertiesAndCreatesAMissingDescription()
+        public void SelectingTheDatabaseShowsItsProperties()
         {
             using (Harness h = Open())
             {
                 h.Select();
+
                 Assert.Equal("Shop data", h.Description.Text);
                 Assert.Empty(h.Rows);
-
-                h.Select("dbo.Customer", "Name");
-                Assert.Equal("Full name", h.Description.Text);
-                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
-
-                // Keys: the selection moves, and the node it stops on is shown.
-                h.Tree.SelectedNode = h.Node("dbo.Order");
-                h.Call("DbView_KeyUp", h.Tree, new KeyEventArgs(Keys.Down));
-                Assert.Equal("", h.Description.Text);
-                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
-                Assert.Equal(new[] { "Owner=Sales", "MS_Description=" }, Harness.Properties(Harness.Table(h.Catalog, "Order")));
-            }
-        }
-
-        [Fact]
-        public void SaveChangesAndLeavingTheBoxWriteTheDescription()
-        {
-            using (Harness h = Open("SaveOnLostFocus", true))
-            {
-                h.Select("dbo.Customer");
-                h.Description.Text = "Clients";
-                h.Get<Button>("bSaveDescription").PerformClick();
-                Assert.Contains("MS_Description=Clients", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
-
-                h.Select("dbo.Customer", "Notes");
-                h.Description.Text = "Remarks";
-                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
-                Assert.Contains("MS_Description=Remarks", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Notes")));
-            }
-        }
-
-        [Fact]
-        public void LeavingTheBoxSavesNothingWithoutSaveOnLostFocus()
-        {
-            using (Harness h = Open())
-            {
-                h.Select("dbo.Customer");
-                h.Description.Text = "Clients";
-                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
-
-                Assert.Contains("MS_Description=Buyers", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
-            }
-        }
-
-        [Fact]
-        public void AddPropertyAddsANumberedDefault()
-        {
-            using (Harness h = Open())
-            {
-                h.Select("dbo.Customer");
-                h.Get<Button>("bAddProperty").PerformClick();
-
-                Assert.Equal(new[] { "Owner=Sales", "NewProperty3=DefaultValue" }, h.Rows);
-                Assert.Contains("NewProperty3=DefaultValue", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
-            }
-        }
-
-        [Fact]
-        public void GridRenamesChangesAndDropsProperties()
-        {
-            using (Harness h = Open())
-            {
-                h.Select("dbo.Customer", "Name");
-
-                h.EditCell("Owner", 0, "Team");
-                Assert.Equal(new[] { "Team=Sales" }, h.Rows);
-
-                // A value edit replaces the placeholders of the current table and column.
-                h.EditCell("Team", 1, "$TableName$.$ColumnName$");
-                Assert.Equal(new[] { "Team=Customer.Name" }, h.Rows);
-
-                h.Grid.Rows.RemoveAt(0);
-                h.Call("DbProperties_UserDeletedRow", h.Grid, new DataGridViewRowEventArgs(new DataGridViewRow { Cells = { new DataGridViewTextBoxCell { Value = "Team" } } }));
-                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
             }
         }
 

@@ -8,7 +8,8 @@ using Extended = Pelvolio.SqlServerManagementExtended.Mainform;
 namespace Pelvolio.Tests
 {
     /// <summary>
-    /// Both programs: servers listed from Servers.xml, Server &gt; Connect, and a missing catalog.
+    /// Both programs: servers listed from Servers.xml, Server &gt; Connect, a missing catalog, and
+    /// the jobs they share, each through the real Mainform with its change read from the catalog.
     /// </summary>
     public class StartTests
     {
@@ -65,6 +66,133 @@ namespace Pelvolio.Tests
 
                 Assert.Contains("missing.xml", message);
                 Assert.False(h.Tree.Enabled);
+            }
+        }
+    
+        internal static Harness Connected(string program, params object[] settings)
+        {
+            Harness h = Open(program, Catalogs.Shop, settings);
+            h.Connect();
+            return h;
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
+        public void DisconnectClearsAndDisablesTheControls(string program)
+        {
+            using (Harness h = Connected(program))
+            {
+                h.Click("disconnectToolStripMenuItem");
+
+                Assert.Empty(h.Tree.Nodes);
+                Assert.Empty(h.Get<ComboBox>("DbList").Items);
+                Assert.False(h.Tree.Enabled);
+                Assert.False(h.Get<Button>("bAddProperty").Enabled);
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
+        public void AnotherDatabaseReloadsTheTreeAndExpandingListsColumns(string program)
+        {
+            using (Harness h = Connected(program))
+            {
+                h.Get<ComboBox>("DbList").SelectedIndex = 0;
+                Assert.Equal(new[] { "dbo.Old" }, h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                h.Get<ComboBox>("DbList").SelectedIndex = 1;
+
+                h.Node("dbo.Customer").Expand();
+
+                TreeNode[] columns = h.Node("dbo.Customer").Nodes.Cast<TreeNode>().ToArray();
+                Assert.Equal(new[] { "Id", "Name", "Notes" }, columns.Select(c => c.Text));
+                Assert.Equal(new[] { 3, 0, 0 }, columns.Select(c => c.ImageIndex));
+                Assert.Equal(new[] { "int", "nvarchar", "nvarchar" }, columns.Select(c => c.ToolTipText));
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
+        public void SelectingShowsPropertiesAndCreatesAMissingDescription(string program)
+        {
+            using (Harness h = Connected(program))
+            {
+                h.Select("dbo.Customer", "Name");
+                Assert.Equal("Full name", h.Description.Text);
+                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
+
+                // Keys: the selection moves, and the node it stops on is shown.
+                h.Tree.SelectedNode = h.Node("dbo.Order");
+                h.Call("DbView_KeyUp", h.Tree, new KeyEventArgs(Keys.Down));
+                Assert.Equal("", h.Description.Text);
+                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
+                Assert.Equal(new[] { "Owner=Sales", "MS_Description=" }, Harness.Properties(Harness.Table(h.Catalog, "Order")));
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
+        public void SaveChangesAndLeavingTheBoxWriteTheDescription(string program)
+        {
+            using (Harness h = Connected(program, "SaveOnLostFocus", true))
+            {
+                h.Select("dbo.Customer");
+                h.Description.Text = "Clients";
+                h.Get<Button>("bSaveDescription").PerformClick();
+                Assert.Contains("MS_Description=Clients", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
+
+                h.Select("dbo.Customer", "Notes");
+                h.Description.Text = "Remarks";
+                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
+                Assert.Contains("MS_Description=Remarks", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Notes")));
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
+        public void LeavingTheBoxSavesNothingWithoutSaveOnLostFocus(string program)
+        {
+            using (Harness h = Connected(program))
+            {
+                h.Select("dbo.Customer");
+                h.Description.Text = "Clients";
+                h.Call("fTableDesc_Leave", h.Description, EventArgs.Empty);
+
+                Assert.Contains("MS_Description=Buyers", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
+        public void AddPropertyAddsANumberedDefault(string program)
+        {
+            using (Harness h = Connected(program))
+            {
+                h.Select("dbo.Customer");
+                h.Get<Button>("bAddProperty").PerformClick();
+
+                Assert.Equal(new[] { "Owner=Sales", "NewProperty3=DefaultValue" }, h.Rows);
+                Assert.Contains("NewProperty3=DefaultValue", Harness.Properties(Harness.Table(h.Catalog, "Customer")));
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
+        public void GridRenamesChangesAndDropsProperties(string program)
+        {
+            using (Harness h = Connected(program))
+            {
+                h.Select("dbo.Customer", "Name");
+
+                h.EditCell("Owner", 0, "Team");
+                Assert.Equal(new[] { "Team=Sales" }, h.Rows);
+
+                // A value edit replaces the placeholders of the current table and column.
+                h.EditCell("Team", 1, "$TableName$.$ColumnName$");
+                Assert.Equal(new[] { "Team=Customer.Name" }, h.Rows);
+
+                h.Grid.Rows.RemoveAt(0);
+                h.Call("DbProperties_UserDeletedRow", h.Grid, new DataGridViewRowEventArgs(new DataGridViewRow { Cells = { new DataGridViewTextBoxCell { Value = "Team" } } }));
+                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
             }
         }
     }
