@@ -103,6 +103,12 @@ namespace Pelvolio.SqlServerManagementExtended
         /// This is the collection last shown in the grid; removals and redraws after edits use it.
         /// </summary>
         ExtendedPropertyCollection _currentPropertiesCollection;
+        /// <summary>
+        /// This is set while CellEndEdit runs. The grid still ends the edit and moves to the next
+        /// cell then, so its rows are not replaced: .NET's grid refuses it, and Mono's grid allows
+        /// it but then fails on the cell it moves to.
+        /// </summary>
+        bool _endingGridEdit;
         bool _serverConnected;
         string _currentServerConnectionString;
 
@@ -423,6 +429,7 @@ namespace Pelvolio.SqlServerManagementExtended
             this.DbProperties.CellBeginEdit += new System.Windows.Forms.DataGridViewCellCancelEventHandler(this.DbProperties_CellBeginEdit);
             this.DbProperties.UserDeletedRow += new System.Windows.Forms.DataGridViewRowEventHandler(this.DbProperties_UserDeletedRow);
             this.DbProperties.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.DbProperties_CellEndEdit);
+            this.DbProperties.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DbProperties_KeyDown);
             // 
             // _Name
             // 
@@ -749,30 +756,27 @@ namespace Pelvolio.SqlServerManagementExtended
 	    }
 
 	    /// <summary>
-	    /// This returns an empty string, not the input, when no table is current; maskValue itself
-	    /// can be any table's name. Example: "Data of $TableName$" with mask "Orders" gives "Data
-	    /// of Orders".
+	    /// maskValue can be any table's name, current or not. Example: "Data of $TableName$" with
+	    /// mask "Orders" gives "Data of Orders".
 	    /// </summary>
 	    string ParseTableName(string value, string maskValue)
 	    {
 		    string ret = string.Empty;
 
-		    if (this._currentTable != null)
-		      ret = value.Replace("$TableName$", maskValue);
+		    ret = value.Replace("$TableName$", maskValue);
 
 		    return ret;
 	    }
 
 	    /// <summary>
-	    /// This returns an empty string, not the input, when no column is current. Example:
-	    /// "$ColumnName$ code" with mask "Id" gives "Id code".
+	    /// maskValue can be any column's name, current or not. Example: "$ColumnName$ code" with
+	    /// mask "Id" gives "Id code".
 	    /// </summary>
 	    string ParseColumnName(string value, string maskValue)
 	    {
 		    string ret = string.Empty;
 
-		    if (this._currentColumn != null)
-		      ret = value.Replace("$ColumnName$", maskValue);
+		    ret = value.Replace("$ColumnName$", maskValue);
 
 		    return ret;
 	    }
@@ -817,13 +821,16 @@ namespace Pelvolio.SqlServerManagementExtended
         /// <summary>
         /// The given collection becomes the current one that the grid edits and deletions act on.
         /// The description property is kept out of the grid and shown in the text box instead. An
-        /// InvalidOperationException is swallowed silently; any other error is shown.
+        /// InvalidOperationException is swallowed silently; any other error is shown. While a grid
+        /// edit ends, the grid keeps its rows.
         /// </summary>
         void PopulateExtendedProperties(ExtendedPropertyCollection propCol)
         {
             try
             {
                 this._currentPropertiesCollection = propCol;
+                if (_endingGridEdit)
+                    return;
                 DbProperties.Rows.Clear();
                 foreach (ExtendedProperty p in propCol)
                 {
@@ -962,8 +969,9 @@ namespace Pelvolio.SqlServerManagementExtended
                                   ProgressBar.PerformStep();
 				            }
 				              database.Alter();
-				              extendedPropCol = this._currentTable.ExtendedProperties;
-				              PopulateExtendedProperties(extendedPropCol);
+				              // The grid is redrawn with the properties of the object shown, if any.
+				              if (this._currentPropertiesCollection != null)
+				                  PopulateExtendedProperties(this._currentPropertiesCollection);
 				          break;
 
 			          case NODETYPE_TABLE:
@@ -995,8 +1003,8 @@ namespace Pelvolio.SqlServerManagementExtended
                                   ProgressBar.PerformStep();
 				            }
 				              table1.Alter();
-				              extendedPropCol = this._currentColumn.ExtendedProperties;
-				              PopulateExtendedProperties(extendedPropCol);
+				              if (this._currentPropertiesCollection != null)
+				                  PopulateExtendedProperties(this._currentPropertiesCollection);
 				              break;
 			      }
 		    }
@@ -1189,8 +1197,13 @@ namespace Pelvolio.SqlServerManagementExtended
                 if (DbList.Items.Count > 1)
 			    {
 				    // Changing the selection raises DbList.TextChanged, which loads that
-				    // database's tables into the tree.
+				    // database's tables into the tree. Mono keeps the combo's text when its
+				    // items are cleared and raises no TextChanged for the same text, as on a
+				    // connect after a disconnect, so the tables are loaded here then.
+				    string shownName = DbList.Text;
 				    DbList.SelectedIndex = 1;
+				    if (DbList.Text == shownName)
+				        PopulateTables(false);
 			    }
             }
             catch (Exception ex)
@@ -1435,7 +1448,7 @@ namespace Pelvolio.SqlServerManagementExtended
 
         /// <summary>
         /// The object and type set here are what the grid edits, row deletion and Add Property act
-        /// on. A column is looked up in the current table, not in its tree parent.
+        /// on. A column is looked up in the table of its tree parent.
         /// </summary>
         void SetCurrentObject(TreeNode node, string objectType)
 	    {
@@ -1454,7 +1467,8 @@ namespace Pelvolio.SqlServerManagementExtended
                 case NODETYPE_COLUMN:
 			            tags = (Hashtable)node.Tag;
                         columnName = tags["Name"].ToString();
-			            this._currentObject     = this._currentTable.Columns[columnName];
+                        tags = (Hashtable)node.Parent.Tag;
+			            this._currentObject     = this._currentDatabase.Tables[tags["Name"].ToString(), tags["Schema"].ToString()].Columns[columnName];
 			            this._currentObjectType = NODETYPE_COLUMN;
 			            break;
 		    }
@@ -1975,13 +1989,14 @@ namespace Pelvolio.SqlServerManagementExtended
     	/// <summary>
     	/// Column 0 renames the property from _propertyOldName to the typed name. Any other column
     	/// sets the value of the property named in column 0. The grid is redrawn from the current
-    	/// collection in both cases.
+    	/// collection in both cases, except while the edit ends: the grid keeps the edited rows.
     	/// </summary>
     	void DbProperties_CellEndEdit(object sender, DataGridViewCellEventArgs e)
 	    {
 		    string name  = DbProperties.Rows[e.RowIndex].Cells[0].Value.ToString();
 		    string value = DbProperties.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString();
 
+            _endingGridEdit = true;
 		    switch (e.ColumnIndex)
 		    {
 			    case 0: //Column name
@@ -1994,6 +2009,7 @@ namespace Pelvolio.SqlServerManagementExtended
 				break;
 		    }
             PopulateExtendedProperties(this._currentPropertiesCollection);
+            _endingGridEdit = false;
 	    }
 
     	/// <summary>
@@ -2004,6 +2020,19 @@ namespace Pelvolio.SqlServerManagementExtended
 	    {
             string name = e.Row.Cells[0].Value.ToString();
 		    RemoveProperty(this._currentObject, this._currentObjectType, name);
+	    }
+
+    	/// <summary>
+    	/// Mono's grid removes the selected row on Delete without raising UserDeletedRow, so the
+    	/// property is dropped here. Handled keeps .NET's grid from deleting the row itself.
+    	/// </summary>
+    	void DbProperties_KeyDown(object sender, KeyEventArgs e)
+	    {
+            if (e.KeyCode == Keys.Delete && DbProperties.SelectedRows.Count > 0)
+            {
+                DbProperties_UserDeletedRow(sender, new DataGridViewRowEventArgs(DbProperties.SelectedRows[0]));
+                e.Handled = true;
+            }
 	    }
     }
 }

@@ -46,8 +46,8 @@ namespace Pelvolio.Tests
         {
             using (Harness h = Open("GlobalPropertiesOverride", globalOverride))
             {
-                h.Select("dbo.Order");
-                h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("Owner", "$TableName$ team"));
+                // No table is selected yet.
+                Assert.Equal(new[] { "GlobalProperty" }, h.Click("addGlobalTablePropertyToolStripMenuItem", Dialogs.NameAndValue("Owner", "$TableName$ team")));
 
                 XElement catalog = h.Catalog;
                 Assert.Contains(customer, Harness.Properties(Harness.Table(catalog, "Customer")));
@@ -60,11 +60,13 @@ namespace Pelvolio.Tests
         {
             using (Harness h = Open())
             {
-                h.Select("dbo.Customer", "Id");
-                h.Click("addGlobalColumnPropertyToolStripMenuItem", Dialogs.NameAndValue("Caption", "$ColumnName$ caption"));
+                // The table is selected, none of its columns.
+                h.Select("dbo.Customer");
+                Assert.Equal(new[] { "GlobalProperty" }, h.Click("addGlobalColumnPropertyToolStripMenuItem", Dialogs.NameAndValue("Caption", "$ColumnName$ caption")));
 
                 Assert.Contains("Caption=Notes caption", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Notes")));
-                Assert.Contains("Caption=Id caption", h.Rows);
+                Assert.Contains("Caption=Id caption", Harness.Properties(Harness.Column(h.Catalog, "Customer", "Id")));
+                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
             }
         }
 

@@ -122,14 +122,12 @@ namespace Pelvolio.Tests
         }
 
         /// <summary>
-        /// Clicks a node with the mouse; for a column, clicks its table's expander first, which
-        /// selects the table too.
+        /// Clicks a node with the mouse; for a column, expands its table first.
         /// </summary>
         public void Select(params string[] path)
         {
             if (path.Length == 2)
             {
-                this.Select(path[0]);
                 this.Node(path[0]).Expand();
             }
 
@@ -155,17 +153,35 @@ namespace Pelvolio.Tests
         }
 
         /// <summary>
-        /// Edits a grid cell as F2 and Enter do.
+        /// Edits a grid cell as F2, typing and then Enter or Tab do: the grid begins the edit, and
+        /// its own key processing ends it and moves on.
         /// </summary>
-        public List<string> EditCell(string name, int column, string text)
+        public List<string> EditCell(string name, int column, string text, Keys key)
         {
             int row = this.Grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == name).Index;
             return Dialogs.Answer(() =>
             {
-                this.Call("DbProperties_CellBeginEdit", this.Grid, new DataGridViewCellCancelEventArgs(column, row));
-                this.Grid.Rows[row].Cells[column].Value = text;
-                this.Call("DbProperties_CellEndEdit", this.Grid, new DataGridViewCellEventArgs(column, row));
+                this.BeginEdit(row, column);
+                this.Grid.EditingControl.Text = text;
+                typeof(DataGridView).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this.Grid, new object[] { key });
             });
+        }
+
+        /// <summary>
+        /// Puts a grid cell in edit mode, as F2 does.
+        /// </summary>
+        public void BeginEdit(int row, int column)
+        {
+            this.Grid.CurrentCell = this.Grid.Rows[row].Cells[column];
+            Assert.True(this.Grid.BeginEdit(true));
+        }
+
+        /// <summary>
+        /// Presses a key in the grid: its KeyDown handlers run, then the grid's own processing.
+        /// </summary>
+        public List<string> Press(Keys key)
+        {
+            return Dialogs.Answer(() => typeof(DataGridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this.Grid, new object[] { new KeyEventArgs(key) }));
         }
 
         public static XElement Table(XElement catalog, string name)

@@ -1,5 +1,8 @@
 using System;
+using System.Configuration;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Xunit;
@@ -68,6 +71,8 @@ namespace Pelvolio.Tests
             using (Harness h = Open())
             {
                 h.Select("dbo.Customer");
+                // Under Mono the double-click also begins the cell's own edit.
+                h.BeginEdit(0, 1);
 
                 Dialogs.Answer(() => h.Call("DbProperties_CellMouseDoubleClick", h.Grid, new DataGridViewCellMouseEventArgs(1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0))),
                     f => { Dialogs.Fill(f, "fText", "Marketing\r\nand sales"); return "OK"; });
@@ -187,10 +192,10 @@ namespace Pelvolio.Tests
                 h.Select("dbo.Customer");
                 h.Node("dbo.Order").Checked = true;
                 h.SelectRow("Owner");
-                h.ContextClick("gwSelectedScopeModify", EditProperty(null, "Support"));
+                h.ContextClick("gwSelectedScopeModify", EditProperty(null, "$TableName$ support"));
 
                 XElement catalog = h.Catalog;
-                Assert.Contains("Owner=Support", Harness.Properties(Harness.Table(catalog, "Order")));
+                Assert.Contains("Owner=Order support", Harness.Properties(Harness.Table(catalog, "Order")));
                 Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(catalog, "Customer")));
             }
         }
@@ -213,17 +218,20 @@ namespace Pelvolio.Tests
         [Fact]
         public void EditAtTableScopeChangesEveryColumnOfTheTable()
         {
-            using (Harness h = Open())
+            string notes = "<Column Name='Notes' DataType='NVarCharMax' MaximumLength='-1'";
+            using (Harness h = StartTests.Open("Manager", Catalogs.Shop.Replace(notes + " />", notes + "><ExtendedProperty Name='Owner' Value='Sales' /></Column>")))
             {
+                h.Connect();
                 h.Select("dbo.Customer", "Name");
                 h.SelectRow("Owner");
                 // Columns without the property are passed over without an error.
                 Assert.Equal(new[] { "EditPropertyForm", "Information message: Edit operation finished sucessfully.", "Information message: Edit operation finished sucessfully." },
-                    h.ContextClick("gwTableScopeModify", EditProperty("Team", "Support")));
+                    h.ContextClick("gwTableScopeModify", EditProperty("Team", "$ColumnName$ support")));
 
                 XElement catalog = h.Catalog;
-                Assert.Contains("Team=Support", Harness.Properties(Harness.Column(catalog, "Customer", "Name")));
-                Assert.Empty(Harness.Properties(Harness.Column(catalog, "Customer", "Notes")));
+                Assert.Contains("Team=Name support", Harness.Properties(Harness.Column(catalog, "Customer", "Name")));
+                Assert.Equal(new[] { "Team=Notes support" }, Harness.Properties(Harness.Column(catalog, "Customer", "Notes")));
+                Assert.Empty(Harness.Properties(Harness.Column(catalog, "Customer", "Id")));
                 Assert.Contains("Owner=Sales", Harness.Properties(Harness.Table(catalog, "Customer")));
             }
         }
@@ -235,6 +243,12 @@ namespace Pelvolio.Tests
             {
                 try
                 {
+                    // As at a first start: no file of saved settings (where Mono keeps it), every
+                    // setting at its default.
+                    File.Delete((string)typeof(SettingsProvider).Assembly.GetType("System.Configuration.CustomizableFileSettingsProvider")
+                        .GetProperty("UserLocalFullPath", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+                    Settings.Manager.Reload();
+
                     h.Click("preferencesToolStripMenuItem", f => { Settings.Manager["IncludeSystemTables"] = true; return "Cancel"; });
                     Assert.False((bool)Settings.Manager["IncludeSystemTables"]);
 
@@ -244,6 +258,11 @@ namespace Pelvolio.Tests
                         Settings.Manager["IncludeSystemTables"] = true;
                         return "OK";
                     });
+                    // Saved: read back, the changed settings hold and the others keep their values.
+                    Settings.Manager.Reload();
+                    Assert.True((bool)Settings.Manager["IncludeSystemTables"]);
+                    Assert.Equal("DataContext", Settings.Manager["LqGenContextName"]);
+
                     h.Click("refreshToolStripMenuItem");
                     Assert.Contains("sys.Hidden", h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
 

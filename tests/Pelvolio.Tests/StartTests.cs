@@ -78,16 +78,20 @@ namespace Pelvolio.Tests
 
         [Theory]
         [MemberData(nameof(Programs))]
-        public void DisconnectClearsAndDisablesTheControls(string program)
+        public void DisconnectClearsAndDisablesTheControlsAndConnectAgainLoadsTheTree(string program)
         {
             using (Harness h = Connected(program))
             {
-                h.Click("disconnectToolStripMenuItem");
+                Assert.Empty(h.Click("disconnectToolStripMenuItem"));
 
                 Assert.Empty(h.Tree.Nodes);
                 Assert.Empty(h.Get<ComboBox>("DbList").Items);
                 Assert.False(h.Tree.Enabled);
                 Assert.False(h.Get<Button>("bAddProperty").Enabled);
+
+                Assert.Empty(h.Connect());
+                Assert.Equal("Shop", h.Get<ComboBox>("DbList").Text);
+                Assert.Equal(new[] { "dbo.Customer", "dbo.Order", "sales.Line" }, h.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).Take(3));
             }
         }
 
@@ -177,22 +181,42 @@ namespace Pelvolio.Tests
 
         [Theory]
         [MemberData(nameof(Programs))]
+        public void AddPropertyGoesToTheColumnOfTheClickedNodesOwnTable(string program)
+        {
+            using (Harness h = Connected(program))
+            {
+                h.Node("dbo.Customer").Expand();
+                h.Select("dbo.Order");
+                h.Select("dbo.Customer", "Id");
+                Assert.Empty(Dialogs.Answer(() => h.Get<Button>("bAddProperty").PerformClick()));
+
+                Assert.Equal(new[] { "MS_Description=", "NewProperty2=DefaultValue" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Id")));
+                Assert.Empty(Harness.Properties(Harness.Column(h.Catalog, "Order", "Id")));
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Programs))]
         public void GridRenamesChangesAndDropsProperties(string program)
         {
             using (Harness h = Connected(program))
             {
                 h.Select("dbo.Customer", "Name");
+                Assert.Empty(Dialogs.Answer(() => h.Get<Button>("bAddProperty").PerformClick()));
 
-                h.EditCell("Owner", 0, "Team");
-                Assert.Equal(new[] { "Team=Sales" }, h.Rows);
+                // Enter ends the edit of a row that is not the last, and the grid moves down; the
+                // grid keeps its rows as edited.
+                Assert.Empty(h.EditCell("Owner", 0, "Team", Keys.Enter));
+                Assert.Equal(new[] { "Team=Sales", "NewProperty3=DefaultValue" }, h.Rows);
 
                 // A value edit replaces the placeholders of the current table and column.
-                h.EditCell("Team", 1, "$TableName$.$ColumnName$");
-                Assert.Equal(new[] { "Team=Customer.Name" }, h.Rows);
+                Assert.Empty(h.EditCell("NewProperty3", 1, "$TableName$.$ColumnName$", Keys.Tab));
+                Assert.Equal(new[] { "MS_Description=Full name", "NewProperty3=Customer.Name", "Team=Sales" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
 
-                h.Grid.Rows.RemoveAt(0);
-                h.Call("DbProperties_UserDeletedRow", h.Grid, new DataGridViewRowEventArgs(new DataGridViewRow { Cells = { new DataGridViewTextBoxCell { Value = "Team" } } }));
-                Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
+                h.SelectRow("Team");
+                Assert.Empty(h.Press(Keys.Delete));
+                Assert.Equal(new[] { "NewProperty3=Customer.Name" }, h.Rows);
+                Assert.Equal(new[] { "MS_Description=Full name", "NewProperty3=Customer.Name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
             }
         }
     }

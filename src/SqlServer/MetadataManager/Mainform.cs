@@ -115,6 +115,12 @@ namespace Pelvolio.SqlServer.MetadataManager
         private bool _serverConnected;
         private string _currentServerConnectionString;
         private string _propertyOldName;
+        /// <summary>
+        /// Set while CellEndEdit runs. The grid still ends the edit and moves to the next cell
+        /// then, so its rows are not replaced: .NET's grid refuses it, and Mono's grid allows it but
+        /// then fails on the cell it moves to.
+        /// </summary>
+        private bool _endingGridEdit;
         private DataGridView DbProperties;
         private DataGridViewTextBoxColumn _Name;
         private DataGridViewTextBoxColumn _Value;
@@ -482,6 +488,7 @@ namespace Pelvolio.SqlServer.MetadataManager
             this.DbProperties.UserDeletedRow += new System.Windows.Forms.DataGridViewRowEventHandler(this.DbProperties_UserDeletedRow);
             this.DbProperties.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.DbProperties_CellEndEdit);
             this.DbProperties.CellMouseDoubleClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.DbProperties_CellMouseDoubleClick);
+            this.DbProperties.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DbProperties_KeyDown);
             // 
             // ExPropContext
             // 
@@ -906,10 +913,16 @@ namespace Pelvolio.SqlServer.MetadataManager
         {
             // The description property is kept out of the grid and shown in the text box instead.
             // When it is absent, the text box keeps its previous text. An
-            // InvalidOperationException is dropped without a message.
+            // InvalidOperationException is dropped without a message. While a grid edit ends, the
+            // grid keeps its rows.
             try
             {
                 this._currentPropertiesCollection = propCol;
+                if (this._endingGridEdit)
+                {
+                    return;
+                }
+
                 this.DbProperties.Rows.Clear();
                 foreach (ExtendedProperty item in propCol)
                 {
@@ -1128,7 +1141,7 @@ namespace Pelvolio.SqlServer.MetadataManager
             // When isName is true, value is the new name. The property is dropped and added again
             // under that name with its old value, so the new name must not already exist on the
             // object. Otherwise value replaces the property's value after placeholder
-            // substitution. A missing name changes nothing.
+            // substitution, with the table's or column's own name. A missing name changes nothing.
             ExtendedPropertyCollection eCollection = null;
             try
             {
@@ -1174,7 +1187,7 @@ namespace Pelvolio.SqlServer.MetadataManager
                         {
                             if (eCollection[name] != null)
                             {
-                                eCollection[name].Value = this.ParseValue(value);
+                                eCollection[name].Value = this.ParseValue(this.ParseTableName(value, table.Name));
                             }
                         }
 
@@ -1197,7 +1210,7 @@ namespace Pelvolio.SqlServer.MetadataManager
                         {
                             if (eCollection[name] != null)
                             {
-                                eCollection[name].Value = this.ParseValue(value);
+                                eCollection[name].Value = this.ParseValue(this.ParseColumnName(value, column.Name));
                             }
                         }
 
@@ -1427,10 +1440,17 @@ namespace Pelvolio.SqlServer.MetadataManager
                 }
 
                 // The second entry is selected, which raises TextChanged and loads its tables.
-                // With one entry or none, nothing is selected.
+                // With one entry or none, nothing is selected. Mono keeps the combo's text when
+                // its items are cleared and raises no TextChanged for the same text, as on a
+                // connect after a disconnect, so the tables are loaded here then.
                 if (DbList.Items.Count > 1)
                 {
+                    string shownName = DbList.Text;
                     DbList.SelectedIndex = 1;
+                    if (DbList.Text == shownName)
+                    {
+                        this.PopulateTables(false);
+                    }
                 }
             }
             catch (Exception ex)
@@ -3468,7 +3488,8 @@ namespace Pelvolio.SqlServer.MetadataManager
 
         /// <summary>
         /// Resolves the SMO object behind a tree node. A database node maps to _currentDatabase. A
-        /// table is found by name and schema. A column is found by name in _currentTable.
+        /// table is found by name and schema. A column is found by name in the table of its parent
+        /// node.
         /// </summary>
         private void SetCurrentObject(TreeNode node, string objectType)
         {
@@ -3498,7 +3519,8 @@ namespace Pelvolio.SqlServer.MetadataManager
                 {
                     elementTag = (Hashtable)node.Tag;
                     string name = elementTag["Name"].ToString();
-                    this._currentObject = this._currentTable.Columns[name];
+                    Hashtable tableTag = (Hashtable)node.Parent.Tag;
+                    this._currentObject = this._currentDatabase.Tables[tableTag["Name"].ToString(), tableTag["Schema"].ToString()].Columns[name];
                     this._currentObjectType = NODETYPE_COLUMN;
                 }
                 break;
@@ -4248,6 +4270,7 @@ namespace Pelvolio.SqlServer.MetadataManager
             string propertyNewName = this.DbProperties.Rows[e.RowIndex].Cells[0].Value.ToString();
             string propertyNewValue = this.DbProperties.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString();
 
+            this._endingGridEdit = true;
             // we don't need to handle Description property
             if (e.ColumnIndex == 0)
             {
@@ -4262,6 +4285,7 @@ namespace Pelvolio.SqlServer.MetadataManager
             }
 
             this.PopulateExtendedProperties(this._currentPropertiesCollection);
+            this._endingGridEdit = false;
         }
 
         private void DbProperties_UserDeletedRow(object sender, DataGridViewRowEventArgs e)
@@ -4270,6 +4294,17 @@ namespace Pelvolio.SqlServer.MetadataManager
             // removed row.
             string key = e.Row.Cells[0].Value.ToString();
             this.RemoveProperty(this._currentObject, this._currentObjectType, key);
+        }
+
+        private void DbProperties_KeyDown(object sender, KeyEventArgs e)
+        {
+            // Mono's grid removes the selected row on Delete without raising UserDeletedRow, so the
+            // property is dropped here. Handled keeps .NET's grid from deleting the row itself.
+            if (e.KeyCode == Keys.Delete && this.DbProperties.SelectedRows.Count > 0)
+            {
+                this.DbProperties_UserDeletedRow(sender, new DataGridViewRowEventArgs(this.DbProperties.SelectedRows[0]));
+                e.Handled = true;
+            }
         }
    
         private void DbProperties_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
@@ -4281,12 +4316,15 @@ namespace Pelvolio.SqlServer.MetadataManager
         {
             // Only the value column opens the text dialog. Names are edited in place with F2,
             // which is the grid's edit mode.
+            // Under Mono the double-click also begins the cell's own edit; it is ended before the
+            // dialog's text is put in the cell, so that it does not write the old text back.
             if (e.ColumnIndex > 0)
             {
                 EditText dlg = new EditText();
                 dlg.SetText(this.DbProperties.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString());
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
+                    this.DbProperties.EndEdit();
                     this.DbProperties.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = dlg.EditedText;
                     this.DbProperties_CellEndEdit(sender, new DataGridViewCellEventArgs(e.ColumnIndex, e.RowIndex));
                 }

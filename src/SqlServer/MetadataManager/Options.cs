@@ -81,6 +81,13 @@ namespace Pelvolio.SqlServer.MetadataManager
         {
             if (this.DialogResult == DialogResult.OK)
             {
+                // Mono saves a setting that was never assigned as empty, so each is assigned its
+                // own value first.
+                foreach (System.Configuration.SettingsProperty p in Properties.Settings.Default.Properties)
+                {
+                    Properties.Settings.Default[p.Name] = Properties.Settings.Default[p.Name];
+                }
+
                 Properties.Settings.Default.Save();
             }
             else
