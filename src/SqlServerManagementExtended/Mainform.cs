@@ -1125,8 +1125,7 @@ namespace Pelvolio.SqlServerManagementExtended
 						               }
                                        ProgressBar.PerformStep();
                                     }
-					          extendedPropCol = this._currentColumn.ExtendedProperties;
-					          PopulateExtendedProperties(extendedPropCol);
+					          PopulateExtendedProperties(this._currentPropertiesCollection);
 					          break;
 			      }
 		    }
@@ -1193,15 +1192,15 @@ namespace Pelvolio.SqlServerManagementExtended
                     ProgressBar.PerformStep();
                 }
 
-                //If the bd combo has more than 1 item then select second item.
-                if (DbList.Items.Count > 1)
+                //If the bd combo has more than 0 items then select second item, or the only one.
+                if (DbList.Items.Count > 0)
 			    {
 				    // Changing the selection raises DbList.TextChanged, which loads that
 				    // database's tables into the tree. Mono keeps the combo's text when its
 				    // items are cleared and raises no TextChanged for the same text, as on a
 				    // connect after a disconnect, so the tables are loaded here then.
 				    string shownName = DbList.Text;
-				    DbList.SelectedIndex = 1;
+				    DbList.SelectedIndex = Math.Min(1, DbList.Items.Count - 1);
 				    if (DbList.Text == shownName)
 				        PopulateTables(false);
 			    }
@@ -1902,6 +1901,8 @@ namespace Pelvolio.SqlServerManagementExtended
         private void bSaveObjectDescription_Click(object sender, EventArgs e)
         {
             TreeNode node = DbTree.SelectedNode;
+            if (node == null || node.Tag == null)
+                return;
             Hashtable tags = (Hashtable)node.Tag;
             switch (tags["Type"].ToString())
             {

@@ -35,10 +35,5 @@ namespace Microsoft.SqlServer.Management.Smo
             this.parent.FindElement().Elements("ExtendedProperty").Where(e => (string)e.Attribute("Name") == this.Name).Remove();
             this.parent.Server.Save();
         }
-
-        public override string ToString()
-        {
-            return this.Value.ToString();
-        }
     }
 }

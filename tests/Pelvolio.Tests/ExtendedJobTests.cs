@@ -27,14 +27,14 @@ namespace Pelvolio.Tests
         }
 
         [Fact]
-        public void AServerWithOneDatabaseListsItWithoutAnError()
+        public void AServerWithOneDatabaseListsAndLoadsItWithoutAnError()
         {
             string catalog = "<Server><Database Name='master' IsSystemObject='true' /><Database Name='Solo'><Table Name='One' /></Database></Server>";
             using (Harness h = StartTests.Open("Extended", catalog))
             {
                 Assert.Empty(h.Connect());
 
-                h.Get<ComboBox>("DbList").SelectedIndex = 0;
+                Assert.Equal("Solo", h.Get<ComboBox>("DbList").Text);
                 Assert.Equal("dbo.One", h.Node("dbo.One").Text);
             }
         }
@@ -89,10 +89,12 @@ namespace Pelvolio.Tests
         {
             using (Harness h = Open())
             {
-                h.Select("dbo.Customer", "Name");
+                // Only the table is selected, none of its columns.
+                h.Select("dbo.Customer");
                 h.SelectRow("Owner");
                 Assert.Equal(new[] { ": Are you sure to delete this property in all colums of the selected table?" }, h.Click("deletePropertyOnALLTableColumnsToolStripMenuItem"));
                 Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
+                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
 
                 h.Select("dbo.Customer");
                 h.SelectRow("Owner");

@@ -62,6 +62,11 @@ namespace Pelvolio.Tests
 
                 Assert.Equal("Shop data", h.Description.Text);
                 Assert.Empty(h.Rows);
+
+                // A database without a description gets an empty one.
+                h.Get<ComboBox>("DbList").SelectedIndex = 0;
+                h.Select();
+                Assert.Equal("", h.Description.Text);
             }
         }
 
@@ -71,6 +76,8 @@ namespace Pelvolio.Tests
             using (Harness h = Open())
             {
                 h.Select("dbo.Customer");
+                // .NET's grid raises a double-click on the column's header with row -1: it opens nothing.
+                Assert.Empty(Dialogs.Answer(() => h.Call("DbProperties_CellMouseDoubleClick", h.Grid, new DataGridViewCellMouseEventArgs(1, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
                 // Under Mono the double-click also begins the cell's own edit.
                 h.BeginEdit(0, 1);
 

@@ -123,6 +123,8 @@ namespace Pelvolio.Tests
                 h.Select("dbo.Customer", "Name");
                 Assert.Equal("Full name", h.Description.Text);
                 Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
+                h.Select("dbo.Customer", "Id");
+                Assert.Equal("", h.Description.Text);
 
                 // Keys: the selection moves, and the node it stops on is shown.
                 h.Tree.SelectedNode = h.Node("dbo.Order");
@@ -139,6 +141,11 @@ namespace Pelvolio.Tests
         {
             using (Harness h = Connected(program, "SaveOnLostFocus", true))
             {
+                // With the database node selected, no table or column is saved.
+                h.Select();
+                h.Get<Button>("bSaveDescription").PerformClick();
+                Assert.Contains("MS_Description=Shop data", Harness.Properties(h.Catalog.Elements("Database").Last()));
+
                 h.Select("dbo.Customer");
                 h.Description.Text = "Clients";
                 h.Get<Button>("bSaveDescription").PerformClick();

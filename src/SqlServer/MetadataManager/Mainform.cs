@@ -1884,7 +1884,7 @@ namespace Pelvolio.SqlServer.MetadataManager
         {
             List<string> colNames = new List<string>();
 
-            foreach (Column key in keys)
+            foreach (ForeignKeyColumn key in keys)
             {
                 colNames.Add(key.Name);
             }
@@ -3356,7 +3356,7 @@ namespace Pelvolio.SqlServer.MetadataManager
                         ExtendedProperty descriptionProperty = new ExtendedProperty(this._currentDatabase, ConfigValues.DescriptionLabel, string.Empty);
                         eCollection.Add(descriptionProperty);
                         this._currentDatabase.Alter();
-                        FieldDescription.Text = descriptionProperty.ToString();
+                        FieldDescription.Text = descriptionProperty.Value.ToString();
                     }
                 }
             }
@@ -3399,7 +3399,7 @@ namespace Pelvolio.SqlServer.MetadataManager
                         ExtendedProperty descriptionProperty = new ExtendedProperty(_currentColumn, ConfigValues.DescriptionLabel, string.Empty);
                         eCollection.Add(descriptionProperty);
                         _currentColumn.Alter();
-                        FieldDescription.Text = descriptionProperty.ToString();
+                        FieldDescription.Text = descriptionProperty.Value.ToString();
                     }
                 }
             }
@@ -3436,7 +3436,7 @@ namespace Pelvolio.SqlServer.MetadataManager
                         ExtendedProperty descriptionProperty = new ExtendedProperty(this._currentTable, ConfigValues.DescriptionLabel, string.Empty);
                         eCollection.Add(descriptionProperty);
                         this._currentTable.Alter();
-                        FieldDescription.Text = descriptionProperty.ToString();
+                        FieldDescription.Text = descriptionProperty.Value.ToString();
                     }
                 }
             }
@@ -4314,11 +4314,11 @@ namespace Pelvolio.SqlServer.MetadataManager
 
         private void DbProperties_CellMouseDoubleClick(object sender, DataGridViewCellMouseEventArgs e)
         {
-            // Only the value column opens the text dialog. Names are edited in place with F2,
-            // which is the grid's edit mode.
+            // Only a cell of the value column, not its header, opens the text dialog. Names are
+            // edited in place with F2, which is the grid's edit mode.
             // Under Mono the double-click also begins the cell's own edit; it is ended before the
             // dialog's text is put in the cell, so that it does not write the old text back.
-            if (e.ColumnIndex > 0)
+            if (e.ColumnIndex > 0 && e.RowIndex >= 0)
             {
                 EditText dlg = new EditText();
                 dlg.SetText(this.DbProperties.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString());
