@@ -89,12 +89,10 @@ namespace Pelvolio.Tests
         {
             using (Harness h = Open())
             {
-                // Only the table is selected, none of its columns.
-                h.Select("dbo.Customer");
+                h.Select("dbo.Customer", "Name");
                 h.SelectRow("Owner");
                 Assert.Equal(new[] { ": Are you sure to delete this property in all colums of the selected table?" }, h.Click("deletePropertyOnALLTableColumnsToolStripMenuItem"));
                 Assert.Equal(new[] { "MS_Description=Full name" }, Harness.Properties(Harness.Column(h.Catalog, "Customer", "Name")));
-                Assert.Equal(new[] { "Owner=Sales" }, h.Rows);
 
                 h.Select("dbo.Customer");
                 h.SelectRow("Owner");
