@@ -748,9 +748,9 @@ namespace Pelvolio.SqlServerManagementExtended
 		    string dest = value;
 
 		    if (this._currentTable != null)
-		      dest = ParseTableName(value, ((NamedSmoObject) this._currentTable).Name);
+		      dest = ParseTableName(value, this._currentTable.Name);
 		    if (this._currentColumn != null)
-		      dest = ParseColumnName(dest, ((NamedSmoObject) this._currentColumn).Name);
+		      dest = ParseColumnName(dest, this._currentColumn.Name);
 
 		    return dest;
 	    }
@@ -1650,16 +1650,16 @@ namespace Pelvolio.SqlServerManagementExtended
             switch (this._currentObjectType)
             {
                 case NODETYPE_TABLE:
-                    ((ToolStripMenuItem)ExPropContext.Items["gwTableScopeDelete"]).Enabled = false;
-                    ((ToolStripMenuItem)ExPropContext.Items["gwDatabaseScopeDelete"]).Enabled = true;
-                    ((ToolStripMenuItem)ExPropContext.Items["gwDatabaseScopeModify"]).Enabled = true;
-                    ((ToolStripMenuItem)ExPropContext.Items["gwTableScopeModify"]).Enabled = false;
+                    ExPropContext.Items["gwTableScopeDelete"].Enabled = false;
+                    ExPropContext.Items["gwDatabaseScopeDelete"].Enabled = true;
+                    ExPropContext.Items["gwDatabaseScopeModify"].Enabled = true;
+                    ExPropContext.Items["gwTableScopeModify"].Enabled = false;
                     break;
                 case NODETYPE_COLUMN:
-                    ((ToolStripMenuItem)ExPropContext.Items["gwTableScopeDelete"]).Enabled = true;
-                    ((ToolStripMenuItem)ExPropContext.Items["gwDatabaseScopeDelete"]).Enabled = false;
-                    ((ToolStripMenuItem)ExPropContext.Items["gwDatabaseScopeModify"]).Enabled = false;
-                    ((ToolStripMenuItem)ExPropContext.Items["gwTableScopeModify"]).Enabled = true;
+                    ExPropContext.Items["gwTableScopeDelete"].Enabled = true;
+                    ExPropContext.Items["gwDatabaseScopeDelete"].Enabled = false;
+                    ExPropContext.Items["gwDatabaseScopeModify"].Enabled = false;
+                    ExPropContext.Items["gwTableScopeModify"].Enabled = true;
                     break;
             }
         }
