@@ -761,11 +761,7 @@ namespace Pelvolio.SqlServerManagementExtended
 	    /// </summary>
 	    string ParseTableName(string value, string maskValue)
 	    {
-		    string ret = string.Empty;
-
-		    ret = value.Replace("$TableName$", maskValue);
-
-		    return ret;
+		    return value.Replace("$TableName$", maskValue);
 	    }
 
 	    /// <summary>
@@ -774,11 +770,7 @@ namespace Pelvolio.SqlServerManagementExtended
 	    /// </summary>
 	    string ParseColumnName(string value, string maskValue)
 	    {
-		    string ret = string.Empty;
-
-		    ret = value.Replace("$ColumnName$", maskValue);
-
-		    return ret;
+		    return value.Replace("$ColumnName$", maskValue);
 	    }
 
         void EnableDatabaseControls()

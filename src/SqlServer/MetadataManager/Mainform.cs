@@ -820,9 +820,7 @@ namespace Pelvolio.SqlServer.MetadataManager
         /// </summary>
         private string ParseTableName(string value, string maskValue)
         {
-            string result = string.Empty;
-            result = value.Replace("$TableName$", maskValue);
-            return result;
+            return value.Replace("$TableName$", maskValue);
         }
 
         /// <summary>
@@ -830,16 +828,12 @@ namespace Pelvolio.SqlServer.MetadataManager
         /// </summary>
         private string ParseDatabaseName(string value, string maskValue)
         {
-            string result = string.Empty;
-            result = value.Replace("$DatabaseName$", maskValue);
-            return result;
+            return value.Replace("$DatabaseName$", maskValue);
         }
 
         private string ParseColumnName(string value, string maskValue)
         {
-            string result = string.Empty;
-            result = value.Replace("$ColumnName$", maskValue);
-            return result;
+            return value.Replace("$ColumnName$", maskValue);
         }
 
         #region UI helper methods....
